@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class EndGoreTrigger1 : MonoBehaviour {
+	public GameObject objectToEnd;
+	// Use this for initialization
+	void Start () {
+		if (!objectToEnd) {
+			this.enabled = false;
+		} 
+	}
+	
+	void OnTriggerEnter(Collider col) {
+		GameInput player = col.gameObject.GetComponent<GameInput>();
+		if (player) {
+			Destroy(objectToEnd);
+			this.enabled = false;
+		}		
+	}
+}

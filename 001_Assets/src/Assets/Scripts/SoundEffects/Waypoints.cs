@@ -1,0 +1,58 @@
+using System.Linq;
+using UnityEngine;
+
+public class Waypoints : MonoBehaviour {
+
+    
+    public GameObject[] Path;
+
+    public WrapMode Wrap;
+
+    public GameObject FindClosest(Vector3 pt)
+    {
+        return Path.OrderBy(g => (g.transform.position - pt).sqrMagnitude).First();
+    }
+
+    public int FindClosestAsIndex(Vector3 pt)
+    {
+        float min_dist = (Path[0].transform.position - pt).sqrMagnitude;
+        int min_path = 0;
+        
+        for (int i = 1; i < Path.Length; i++)
+        {
+            float new_dist = (Path[i].transform.position - pt).sqrMagnitude;
+            if (new_dist < min_dist)
+            {
+                min_path = i;
+                min_dist = new_dist;
+            }
+        }
+
+        return min_path;
+    }
+
+    void OnDrawGizmos()
+    {
+        if (Path == null)
+            return;
+
+        if (Path.Length == 0)
+            return;
+
+        Gizmos.color = new Color(0.4f, 0, 0, 0.5f);
+        Vector3 offsets = new Vector3(0.3F, 0.3F, 0.3F);
+        Gizmos.DrawCube(Path[0].transform.position, offsets); 
+        int i = 1;
+        for (; i < Path.Length; i++)
+        {
+            Gizmos.DrawCube(Path[i].transform.position, offsets);
+            Gizmos.DrawLine(Path[i-1].transform.position, Path[i].transform.position);
+        }
+
+        if (Wrap == WrapMode.Default || Wrap == WrapMode.Loop)
+        {
+            Gizmos.DrawLine(Path[i-1].transform.position, Path[0].transform.position);
+        }
+    }
+
+}

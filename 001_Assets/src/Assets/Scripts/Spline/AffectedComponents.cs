@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public enum AffectedComponents
+{
+    Com_MaterialTypeObject = 0,
+    Com_Collider = 1
+}

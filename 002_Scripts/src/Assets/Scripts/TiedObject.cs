@@ -1,0 +1,21 @@
+[System.Serializable()]
+public class TiedObject : UnityEngine.MonoBehaviour {
+	public bool animationDone = false;
+	public TiedObject() {
+	}
+	
+	public virtual bool animationCheck() {
+		return false;
+	}
+	public virtual float testfunc(float a) {
+		return (float)a;
+	}
+	public virtual void RunAnimation() {
+		if (animationDone == false) {
+			float x = 100f;
+			x = testfunc((float)x);
+		}
+	}
+	public virtual void Main() {
+	}
+}
