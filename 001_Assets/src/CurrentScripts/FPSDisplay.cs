@@ -7,6 +7,7 @@
  */
 using UnityEngine;
 using System.Diagnostics;
+using Debug = UnityEngine.Debug;
 
 public class FPSDisplay : MonoBehaviour {
 	enum DisplayE {

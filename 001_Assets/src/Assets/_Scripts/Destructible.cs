@@ -24,7 +24,7 @@ public class Destructible : MonoBehaviour
 	{
 		print(gameObject+" received dmg : "+dmg);
 		DeathVol=IfDeathVolume;
-		SendMessage("Damage", dmg * DamageMultiplier);
+		SendMessage("Damage", Mathf.RoundToInt(dmg * DamageMultiplier));
 	}
 	
 	float DeathVol;

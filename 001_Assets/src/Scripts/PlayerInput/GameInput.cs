@@ -6,63 +6,6 @@ using System.Collections;
 [RequireComponent(typeof (CharControlMotor))]
 
 
-[System.Serializable]
-public class ButtonEcho
-{
-    public bool allowed;
-    public float EchoRadius = 10f;
-    public float EchoDecay = 1f;
-}
-
-[System.Serializable]
-public class CrouchFatigueBehavior
-{
-    public bool allowed;
-    public bool PantEnabled;
-
-    [Range(0.0f, 1.0f)]
-    public float SafeTime = 0.5f;
-
-    [Range(0.0f, 15.0f)]
-    public float MaxFatigueTime = 10f;
-
-    [Range(0.0f, 15.0f)]
-    public float PantTime = 8f;
-
-
-    [Range(0.0f, 1.0f)]
-    public float MaxSpeedPercentAtFatique = 0.4f;
-
-    [Range(0.0f, 1.0f)]
-    public float PantMaxVolume = 0.8f;
-
-    public float PantMaxRange;
-
-    public float FatigueReducPerSec = 2f;
-
-    public float PantInterval = 2f;
-
-
-    public AudioClip[] PantSoundPool = null;
-
-
-    [System.NonSerialized] public float RecoverTimer = 0f;
-    [System.NonSerialized] public float CurrentFatigueTime = 0;
-    [System.NonSerialized] public float CurrentPantTime = 0f;
-}
-
-[System.Serializable]
-public class CameraBobbleBehavior
-{
-    public bool Allowed = true;
-    public float bobSpeed = 0.2f;
-    public float bobAmount = 0.1f;
-	public bool bobHorizontal = false;
-
-    [System.NonSerialized] public float bobTimer = 0.0f;
-	[System.NonSerialized] public float bobTimerX = 0.0f;
-}
-
 public class GameInput : MonoBehaviour {
 
 
@@ -233,11 +176,11 @@ public class GameInput : MonoBehaviour {
             {
                 InPauseMenu = true;
 
-                PlayerFootsteps playFootSteps = GetComponent<PlayerFootsteps>();
-                PlayerBreathe playBreathe = GetComponent<PlayerBreathe>();
-                playBreathe.SetNoSound(true);
+                PlayerFootsteps pausedFootSteps = GetComponent<PlayerFootsteps>();
+                PlayerBreathe pausedBreathe = GetComponent<PlayerBreathe>();
+                pausedBreathe.SetNoSound(true);
 
-                playFootSteps.SetIsPaused(InPauseMenu);
+                pausedFootSteps.SetIsPaused(InPauseMenu);
                 return;
             }
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using BehaviourMachine;
 
 public class MaterialTypeObject : MonoBehaviour 
 {

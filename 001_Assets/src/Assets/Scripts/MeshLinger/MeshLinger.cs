@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using BehaviourMachine;
 
 
 public class MeshLinger : MonoBehaviour 
@@ -218,7 +217,7 @@ public class MeshLinger : MonoBehaviour
 			Destroy(lingerObject.GetComponent<EnemyController>());
 			Destroy(lingerObject.GetComponent<NavMeshAgent>());
 			Destroy(lingerObject.GetComponent<AnimatorSound>());
-			Destroy(lingerObject.GetComponent<BehaviourMachine.BehaviourMachine>());
+			Destroy(lingerObject.GetComponent<BehaviourMachine>());
 			Destroy(lingerObject.GetComponent<Waypoints>());
 			Destroy(lingerObject.GetComponent<AudioSource>());
 			Destroy(lingerObject.GetComponent<AffectByAudioSetting>());

@@ -24,6 +24,7 @@ public  class MenuManager {
 		 	Application.LoadLevelAdditive(1);
 		 }
 		Time.timeScale = 0;
+		PauseMenuActive = true;
 	}
 	
 	public static void DeactivatePauseMenu () {
@@ -34,6 +35,7 @@ public  class MenuManager {
 		Debug.Log("Deactivate pause menu");
 		
 		Time.timeScale = 1;
+		PauseMenuActive = false;
 		Object.Destroy(GameObject.Find("_Menu"));
 		
 	}

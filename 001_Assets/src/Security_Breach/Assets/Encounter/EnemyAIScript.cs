@@ -343,7 +343,7 @@ public class EnemyAIScript : MonoBehaviour
 		enabled = true;
 	}
 
-	public void OnBlockArea(EnemyBlockAreaTrigger blocker, bool exit)
+	public void OnBlockArea(EnemyBlockAreaTrigger blocker, bool exit = false)
 	{
 		print(string.Format("OnBlockArea '{0}' {1} exit?:{2}", blocker.gameObject, blocker.transform.position, exit));
 	}

@@ -42,7 +42,7 @@ public class ObjectTriggerSustain : MonoBehaviour
 		}
 		else
 		{
-			SendMessage("OnObjectTriggered");
+			SendMessage("OnObjectReleased");
 		}
 	}
 }
