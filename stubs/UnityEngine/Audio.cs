@@ -40,7 +40,7 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour
 	{
-		[NonSerialized] AudioClip current;
+		AudioClip current;
 		[NonSerialized] double position;
 		[NonSerialized] bool playing;
 		float vol = 1f;

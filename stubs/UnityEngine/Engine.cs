@@ -220,10 +220,13 @@ namespace UnityEngine
 		internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object wait;
 		internal float resumeAt;
+		internal int yieldedAt;
 		internal bool done;
 
+		// Waits other than WaitForFixedUpdate end after Update, and not in the frame the coroutine yielded in.
 		internal bool Ready()
 		{
+			if (yieldedAt == Time.frameCount) return false;
 			if (wait is Coroutine) return ((Coroutine)wait).done;
 			return !(wait is WaitForSeconds) || Time.time >= resumeAt;
 		}
@@ -240,6 +243,7 @@ namespace UnityEngine
 				wait = top.Current;
 				if (wait is IEnumerator) { stack.Push((IEnumerator)wait); continue; }
 				if (wait is WaitForSeconds) resumeAt = Time.time + ((WaitForSeconds)wait).seconds;
+				yieldedAt = Engine.inFixedStep ? -1 : Time.frameCount;
 				return;
 			}
 			done = true;
