@@ -191,6 +191,7 @@ public class PlayerReverbLogic : MonoBehaviour
 			removeLayer.minDistTarget = 0.0f;
 			zone.minDistance = 0.0f;
 			zone.maxDistance = 0.0f;
+			removeLayer.minDistVel = 0.0f;
 			removeLayer.toRemove = true;
 			removeLayer.incToTarget = true;
 		}

@@ -97,6 +97,7 @@ public class SoundEchoPulse : MonoBehaviour
 
     public void InitValues(float startRange, float endRange, float intensity, float timeForMaxRange, float pulseTime, float beginFadePercent)
     {
+        StartRange = startRange;
         EndRange = endRange;
         timeToHitMaxRange = timeForMaxRange;
         RangeSpeed = ((EndRange - startRange) / timeToHitMaxRange);

@@ -87,7 +87,7 @@ public class SoundJukebox : MonoBehaviour {
 				mCurrentDelay = GetRandomDelayTime();
 			}
 		} else {
-			audio.Stop();//no loop
+			audio.loop = false;//no loop
 		}
 	}
 }
