@@ -74,7 +74,8 @@ namespace UnityEngine
 			for (int i = 0; i < samples.Length; i++) samples[i] = all[i * current.channels + Math.Min(channel, current.channels - 1)] * vol;
 		}
 
-		// Magnitudes of the windowed FFT of the last 2n output samples: n bins from 0 Hz to half the clip's rate.
+		// Magnitudes of the windowed FFT of the last 2n output samples: n bins from 0 Hz to half the clip's rate,
+		// as FftSharp scales them (2|X|/N): a sine of amplitude a peaks near a times the window's gain, 0..1 as in Unity.
 		public void GetSpectrumData(float[] samples, int channel, FFTWindow window)
 		{
 			int n = samples.Length;
@@ -84,7 +85,7 @@ namespace UnityEngine
 			var signal = new double[2 * n];
 			for (int i = 0; i < signal.Length; i++) signal[i] = output[i] * w[i];
 			double[] magnitude = FftSharp.FFT.Magnitude(FftSharp.FFT.Forward(signal), false);
-			for (int i = 0; i < n; i++) samples[i] = (float)(magnitude[i] / n);
+			for (int i = 0; i < n; i++) samples[i] = (float)magnitude[i];
 		}
 
 		static double[] Window(FFTWindow window, int size)

@@ -66,6 +66,7 @@ public class MicAudioClipRecord : MonoBehaviour
 		{
 			isRecord = false;
 			recordClip = AudioClip.Create("Test", curNumberSamples, 1, 48000, true, false);
+			System.Array.Resize(ref samplePool, curNumberSamples);
 			recordClip.SetData(samplePool, 0);
 		}
 		
