@@ -44,6 +44,7 @@ public static class Level
 		player.AddComponent<PlayerFootsteps>();
 		player.AddComponent<PlayerBreathe>();
 		player.AddComponent<PlayerLogic>();
+		player.AddComponent<Rigidbody>().isKinematic = true;
 		var eye = Active(Make("Main Camera", new Vector3(0, 0.6f, 0), player));
 		eye.tag = "MainCamera";
 		eye.AddComponent<Camera>();
