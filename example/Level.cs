@@ -48,6 +48,7 @@ public static class Level
 		eye.tag = "MainCamera";
 		eye.AddComponent<Camera>();
 		eye.AddComponent<GUILayer>();
+		eye.AddComponent<Rigidbody>().isKinematic = true; // what GameInput joins a carried object to
 		var voice = Active(Make("Voice", new Vector3(0, 0.6f, 0), player));
 		voice.AddComponent<EchoEmitter>();
 		voice.AddComponent<EchoControlMicCalibrated>();
