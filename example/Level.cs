@@ -44,12 +44,11 @@ public static class Level
 		player.AddComponent<PlayerFootsteps>();
 		player.AddComponent<PlayerBreathe>();
 		player.AddComponent<PlayerLogic>();
-		player.AddComponent<Rigidbody>().isKinematic = true;
+		player.AddComponent<Rigidbody>().isKinematic = true; // what GameInput joins a carried object to
 		var eye = Active(Make("Main Camera", new Vector3(0, 0.6f, 0), player));
 		eye.tag = "MainCamera";
 		eye.AddComponent<Camera>();
 		eye.AddComponent<GUILayer>();
-		eye.AddComponent<Rigidbody>().isKinematic = true; // what GameInput joins a carried object to
 		var voice = Active(Make("Voice", new Vector3(0, 0.6f, 0), player));
 		voice.AddComponent<EchoEmitter>();
 		voice.AddComponent<EchoControlMicCalibrated>();
