@@ -99,10 +99,10 @@ namespace UnityEngine
 		public bool useGravity = true, isKinematic, detectCollisions = true;
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
-			velocity += mode == ForceMode.Impulse ? force / mass : mode == ForceMode.VelocityChange ? force : force * Time.fixedDeltaTime / mass;
+			velocity += mode == ForceMode.Impulse ? force / mass : force * Time.fixedDeltaTime / mass;
 		}
 	}
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2 }
+	public enum ForceMode { Force = 0, Impulse = 1 }
 
 	public struct RaycastHit
 	{
