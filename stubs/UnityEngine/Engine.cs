@@ -58,7 +58,7 @@ namespace UnityEngine
 
 		public static void Run(float seconds) { for (float t = 0; t < seconds - 1e-4f; t += 1f / 60f) Frame(); }
 
-		// Ends the current level at once: every object is destroyed, time, input and the level list start again.
+		// Ends the current level at once: every object is destroyed; time, input and the loaded level start again.
 		public static void Reset()
 		{
 			foreach (GameObject g in objects.ToList()) DestroyNow(g);
