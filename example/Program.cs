@@ -1,5 +1,5 @@
 // The host's part, as Unity's player loop would do it: builds one small level (Level.cs), feeds the microphone the
-// WAV file given, runs frames for the seconds given and prints the game's log.
+// WAV file given, runs frames for the seconds given, quits and prints the game's log.
 // Usage: dotnet run --project example -- voice.wav [seconds]
 using System;
 using System.Globalization;
@@ -37,6 +37,7 @@ static class Program
 			}
 			Engine.Frame();
 		}
+		Application.Quit();
 		return 0;
 	}
 }

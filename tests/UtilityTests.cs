@@ -47,7 +47,7 @@ public class UtilityTests : GameTest
 		EchoProfiler.OutputResult();
 		int before = StepsProfiled(Log);
 		for (int i = 0; i < 10; i++) Engine.Frame(0.02f);
-		go.SendMessage("OnApplicationQuit");
+		Application.Quit();
 		Assert.Equal(before + 10, StepsProfiled(Log));
 		Assert.Contains("_InGameEmitterCircleMax:1", Log);
 	}

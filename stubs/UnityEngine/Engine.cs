@@ -125,7 +125,7 @@ namespace UnityEngine
 				foreach (Behaviour b in pending) { b.started = true; Call(b, "Start"); }
 		}
 
-		static void ForEachBehaviour(string message)
+		internal static void ForEachBehaviour(string message)
 		{
 			foreach (Behaviour b in Live()) if (b.started) Call(b, message);
 		}
@@ -358,6 +358,8 @@ namespace UnityEngine
 		public static void LoadLevelAdditive(string name) { additiveLevelsLoaded.Add(name); }
 		public static AsyncOperation RequestUserAuthorization(UserAuthorization mode) { return new AsyncOperation(); }
 		public static bool HasUserAuthorization(UserAuthorization mode) { return true; }
+		// As Unity does when the player quits: every live behaviour gets OnApplicationQuit; ending the run is the host's part.
+		public static void Quit() { Engine.ForEachBehaviour("OnApplicationQuit"); }
 
 		internal static void EndFrame()
 		{
