@@ -71,10 +71,12 @@ public class RecordingTests : GameTest, IDisposable
 		player.SetActive(true);
 	}
 
+	int began; // the microphone's position when the take began: the input's index, in its first second
+
 	// A recorder object beside the player's microphone, hearing a tone; it has been triggered once
 	AudioRecorderObject TriggeredRecorder(int maxSeconds)
 	{
-		MicrophoneFile(Tone(375f, 5f, 0.5f));
+		MicrophoneFile(Tone(377f, 5f, 0.5f)); // its phase differs at each frame: a take's first samples show when it began
 		MicPlayer();
 		var box = Make("Recorder");
 		var recorder = box.AddComponent<AudioRecorderObject>();
@@ -85,8 +87,10 @@ public class RecordingTests : GameTest, IDisposable
 		box.SetActive(true);
 		Run(0.5f);
 		box.SendMessage("OnObjectTriggered");
-		Run(1f);
+		for (int i = 0; i < 30 && !Log.Contains("[Record]Begin"); i++) Engine.Frame();
 		Assert.Contains("[Record]Begin", Log);
+		began = Microphone.GetPosition(null);
+		Run(0.8f);
 		return recorder;
 	}
 
@@ -98,6 +102,9 @@ public class RecordingTests : GameTest, IDisposable
 		recorder.SendMessage("OnObjectTriggered");
 		Assert.Contains("[Record]End", Log);
 		Assert.Equal(0.5f / Mathf.Sqrt(2f), Rms(sources[0].clip), 2);
+		var start = new float[480];
+		sources[0].clip.GetData(start, 0);
+		Assert.Equal(Tone(377f, 5f, 0.5f).Skip(began).Take(480), start, (a, b) => Math.Abs(a - b) < 1e-4f);
 		Run(0.5f);
 		Assert.False(sources[0].isPlaying);
 		recorder.SendMessage("OnObjectTriggered");
@@ -120,11 +127,12 @@ public class RecordingTests : GameTest, IDisposable
 	}
 
 	[Fact]
-	public void StreamKeyHWritesWavAndSampleDump()
+	public void StreamKeysHAndJWriteWavAndSampleDump()
 	{
 		float[] voice = Tone(375f, 0.25f, 0.5f);
 		voice[0] = 0.25f; // not trimmed off the start
-		MicrophoneFile(voice);
+		float[] rising = Enumerable.Range(0, 6 * 48000).Select(i => 0.1f + i / 480000f).ToArray(); // from 1 s on
+		MicrophoneFile(voice.Concat(new float[36000]).Concat(rising).ToArray());
 		MicPlayer();
 		var stream = Make("Stream");
 		stream.AddComponent<AudioSource>();
@@ -145,6 +153,16 @@ public class RecordingTests : GameTest, IDisposable
 		int valid = int.Parse(dump[48002].Split(':')[1]), zero = int.Parse(dump[48003].Split(':')[1]);
 		Assert.Equal(48000, valid + zero);
 		Assert.Equal(voice.Count(v => (short)(v * 32767) != 0), valid); // as 16-bit samples in the microphone's file
+		// key J: the next five seconds, from where the microphone's ring (gone round once) stands
+		Input.SetKey(KeyCode.H, false);
+		Run(0.7f);
+		Input.SetKey(KeyCode.J, true);
+		Engine.Frame();
+		int start = Microphone.GetPosition(null);
+		Input.SetKey(KeyCode.J, false);
+		Run(5.05f);
+		Assert.Equal(rising.Skip(start).Take(5 * 48000), ReadWav("TestWav.wav"), (a, b) => Math.Abs(a - b) < 1e-4f);
+		Assert.Equal(5 * 48000 + 4, File.ReadAllLines("TestWav.txt").Length);
 	}
 
 	[Fact]

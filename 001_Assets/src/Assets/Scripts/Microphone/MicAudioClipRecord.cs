@@ -56,6 +56,7 @@ public class MicAudioClipRecord : MonoBehaviour
 		{
 			curNumberSamples = 0;
 			samplePool = new float[totalNumberSamples];
+			prevPosition = Microphone.GetPosition(null);
 			isRecord = true;
 		}
 	}

@@ -17,6 +17,7 @@ public class MicrophoneStream : MonoBehaviour
 	private bool beginWrite = false;
 
 	private float[] samplePool;
+	private int prevMicPos = 0;
 
 	private int TimeOutCount = 30;
 
@@ -107,6 +108,11 @@ public class MicrophoneStream : MonoBehaviour
 		clip.GetData(samples, 0);
 
 		audio.clip.SetData(samples, 0);
+
+		float[] newSamples = new float[micPos < prevMicPos? clip.samples - prevMicPos + micPos : micPos - prevMicPos];
+		clip.GetData(newSamples, prevMicPos);
+		prevMicPos = micPos;
+		WriteToClip(newSamples, newSamples.Length);
 
 
 		if(Input.GetKeyDown(KeyCode.H))
