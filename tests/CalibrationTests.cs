@@ -15,7 +15,7 @@ public class CalibrationTests : GameTest
 	// At 20 frames a second: the sequence takes half a minute
 	static void RunAt20(float seconds) { for (int i = 0; i < seconds * 20; i++) Engine.Frame(0.05f); }
 
-	// The calibration scene: the player's microphone and voice, the markers and bars, the screen; started at Begin
+	// The calibration scene: the player's microphone and voice, the markers and bars, the screen; started from the menu
 	static CalibMainMenuUI StartScreen()
 	{
 		Level.BuildSettings();
@@ -29,8 +29,7 @@ public class CalibrationTests : GameTest
 		ui.LoadingButtons = Enumerable.Range(0, 4).Select(i => new GameObject("Button").AddComponent<GUITexture>()).ToArray();
 		ui.instructionsArray = Enumerable.Range(0, 12).Select(i => new GameObject("Instruction").AddComponent<GUITexture>()).ToArray();
 		screen.SetActive(true);
-		Engine.Frame();
-		ui.SetToState(CalibMainMenuUI.CalibUIStates.CalibUI_Begin);
+		ClickMenuButton("MainMenu", "Calibration");
 		return ui;
 	}
 
@@ -40,6 +39,7 @@ public class CalibrationTests : GameTest
 		// Begin, Silent, Wait, Breathe, Wait, Talk, Wait, Shout: the level rises half-way through each wait
 		MicrophoneFile(Levels(0.01f, 0.01f, 0.01f, 0.05f, 0.05f, 0.2f, 0.2f, 0.6f, 0.6f));
 		var ui = StartScreen();
+		Assert.Equal(ui.ActiveColor, ui.LoadingButtons[2].color); // the countdown from 3
 		RunAt20(25f);
 		Assert.Equal((int)CalibMainMenuUI.CalibUIStates.CalibUI_Done, ui.GetState());
 		float[] expected = { Rms(0.01f), Rms(0.05f), Rms(0.2f), Rms(0.6f), 1f / (Rms(0.6f) - Rms(0.01f)) };

@@ -40,6 +40,22 @@ public abstract class GameTest : IDisposable
 
 	protected static void Run(float seconds) { Engine.Run(seconds); }
 
+	// A menu as its scene holds it: MainMenu, and under it a GUIButton in the middle of the screen sending its
+	// function to the menu (the main camera's GUILayer is needed); then a click on it.
+	protected static void ClickMenuButton(string menuName, string function)
+	{
+		var menu = Make(menuName);
+		menu.AddComponent<MainMenu>();
+		var button = Make(function, new Vector3(0.5f, 0.5f, 0), Make("Buttons", Vector3.zero, menu));
+		button.AddComponent<GUITexture>().pixelInset = new Rect(-50, -20, 100, 40);
+		button.AddComponent<GUIButton>().OnClickFunction = function;
+		button.GetComponent<GUIButton>().OtherObject = menu;
+		button.SetActive(true); button.transform.parent.gameObject.SetActive(true); menu.SetActive(true);
+		Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2, 0);
+		Input.SetMouseButton(0, true); Engine.Frame();
+		Input.SetMouseButton(0, false); Engine.Frame();
+	}
+
 	protected static float[] Tone(float frequency, float seconds, float amplitude, int rate = 48000)
 	{
 		var samples = new float[(int)(seconds * rate)];

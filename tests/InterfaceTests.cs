@@ -66,7 +66,7 @@ public class InterfaceTests : GameTest
 	}
 
 	[Fact]
-	public void MenuButtonSendsItsFunctionsToTheOtherObject()
+	public void MenuButtonSendsClickAndReleaseToTheirObjects()
 	{
 		var eye = Make("Camera");
 		eye.tag = "MainCamera";
@@ -76,6 +76,9 @@ public class InterfaceTests : GameTest
 		var fade = Make("~BlackScreen").AddComponent<Fade>();
 		fade.StartAlpha = 0f;
 		fade.gameObject.SetActive(true);
+		var red = Make("~Red").AddComponent<Fade>();
+		red.TargetAlpha = 1f;
+		red.gameObject.SetActive(true);
 		var menu = Make("MainMenu");
 		menu.AddComponent<MainMenu>().AudioLogListShowing = true;
 		var play = Make("Play", new Vector3(0.5f, 0.5f, 0), Make("Buttons", Vector3.zero, menu));
@@ -85,6 +88,7 @@ public class InterfaceTests : GameTest
 		button.haveTriggerRelease = true;
 		button.OnReleaseFunction = "DoFadeOut";
 		button.OtherObject = fade.gameObject;
+		button.ReleaseOtherObject = red.gameObject;
 		button.ClickSound = Clip("click", 1f);
 		play.SetActive(true); play.transform.parent.gameObject.SetActive(true); menu.SetActive(true);
 		Input.mousePosition = new Vector3(100, 100, 0);
@@ -99,7 +103,8 @@ public class InterfaceTests : GameTest
 		Assert.Equal("click", menu.audio.clip.name);
 		Assert.True(menu.audio.isPlaying);
 		Input.SetMouseButton(0, false); Run(0.5f);
-		Assert.Equal(0f, fade.CurrentAlpha, 3);
+		Assert.Equal(0.5f, red.CurrentAlpha, 1);
+		Assert.InRange(fade.CurrentAlpha, 0.7f, 0.75f);
 	}
 
 	[Fact]

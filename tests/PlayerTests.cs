@@ -141,12 +141,12 @@ public class PlayerTests : GameTest
 		Press(b => Input.SetButton("Pause", b));
 		Assert.True(MenuManager.PauseMenuActive);
 		Assert.Contains("Menu", Application.additiveLevelsLoaded);
-		Make("_Menu").SetActive(true);
 		Input.SetAxis("Mouse X", 18f); Input.SetButton("EchoPulse", true); Engine.Frame();
 		Assert.Equal(0f, player.transform.eulerAngles.y, 3);
 		Assert.Null(Object.FindObjectOfType<SoundEchoPulse>());
-		MenuManager.DeactivatePauseMenu();
-		Engine.Frame(); Engine.Frame();
+		ClickMenuButton("_Menu", "Resume");
+		Assert.Equal(1f, Time.timeScale);
+		Engine.Frame();
 		Assert.Equal(180f, player.transform.eulerAngles.y, 3);
 		Assert.Null(GameObject.Find("_Menu"));
 	}

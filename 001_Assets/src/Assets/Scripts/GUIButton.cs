@@ -83,7 +83,7 @@ public class GUIButton : MonoBehaviour
 		if (haveTriggerRelease){
 			if (Input.GetMouseButtonUp(0) && isTriggered){
 				isTriggered = false;
-				switch (mType){
+				switch (mReleaseType){
 				case FunctionType.OnSelf:
 					SendMessage(OnReleaseFunction);
 					break;
@@ -91,7 +91,7 @@ public class GUIButton : MonoBehaviour
 					BroadcastMessage(OnReleaseFunction);
 					break;
 				case FunctionType.ToOtherObject:
-					OtherObject.BroadcastMessage(OnReleaseFunction);
+					ReleaseOtherObject.BroadcastMessage(OnReleaseFunction);
 					break;
 				}
 			}

@@ -17,4 +17,17 @@ public class MainMenu : MonoBehaviour
 		audio.clip = clip;
 		audio.Play();
 	}
+
+	//Resume button of the pause menu.
+	public void Resume()
+	{
+		MenuManager.DeactivatePauseMenu();
+	}
+
+	//Calibration button: shows the calibration screen and starts its countdown.
+	public void Calibration()
+	{
+		FindObjectOfType<CalibrateMic>().SetVisibleState(true);
+		FindObjectOfType<CalibMainMenuUI>().SetToState(CalibMainMenuUI.CalibUIStates.CalibUI_Begin);
+	}
 }
