@@ -41,8 +41,8 @@ public abstract class GameTest : IDisposable
 	protected static void Run(float seconds) { Engine.Run(seconds); }
 
 	// A menu as its scene holds it: MainMenu, and under it a GUIButton in the middle of the screen sending its
-	// function to the menu (the main camera's GUILayer is needed); then a click on it.
-	protected static void ClickMenuButton(string menuName, string function)
+	// function to the menu (the main camera's GUILayer is needed).
+	protected static GUIButton MenuButton(string menuName, string function)
 	{
 		var menu = Make(menuName);
 		menu.AddComponent<MainMenu>();
@@ -51,6 +51,13 @@ public abstract class GameTest : IDisposable
 		button.AddComponent<GUIButton>().OnClickFunction = function;
 		button.GetComponent<GUIButton>().OtherObject = menu;
 		button.SetActive(true); button.transform.parent.gameObject.SetActive(true); menu.SetActive(true);
+		return button.GetComponent<GUIButton>();
+	}
+
+	// Such a menu button, clicked.
+	protected static void ClickMenuButton(string menuName, string function)
+	{
+		MenuButton(menuName, function);
 		Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2, 0);
 		Input.SetMouseButton(0, true); Engine.Frame();
 		Input.SetMouseButton(0, false); Engine.Frame();
