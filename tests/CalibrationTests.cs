@@ -76,10 +76,7 @@ public class CalibrationTests : GameTest
 		PlayerPrefs.SetFloat("TalkCalib", 0.5f);
 		PlayerPrefs.SetFloat("ScreamCalib", 1.1f);
 		MicrophoneFile(Tone(375f, 2f, 0.5f));
-		var player = Make("_GamePlayer");
-		player.AddComponent<AudioSource>();
-		player.AddComponent<MicrophoneController>();
-		player.SetActive(true);
+		var player = MicPlayer();
 		foreach (string n in new[] { "MarkerWhisperCalib", "MarkerTalkCalib", "MarkerScreamCalib" })
 			new GameObject(n).AddComponent<GUITexture>().pixelInset = new Rect(10, 5, 64, 64);
 		var meter = Make("CalibratedMicCalib");

@@ -40,6 +40,16 @@ public abstract class GameTest : IDisposable
 
 	protected static void Run(float seconds) { Engine.Run(seconds); }
 
+	// The player with nothing but its microphone
+	protected static GameObject MicPlayer()
+	{
+		var player = Make("_GamePlayer");
+		player.AddComponent<AudioSource>();
+		player.AddComponent<MicrophoneController>();
+		player.SetActive(true);
+		return player;
+	}
+
 	// A menu as its scene holds it: MainMenu, and under it a GUIButton in the middle of the screen sending its
 	// function to the menu (the main camera's GUILayer is needed).
 	protected static GUIButton MenuButton(string menuName, string function)

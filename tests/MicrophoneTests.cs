@@ -4,15 +4,6 @@ using Xunit;
 
 public class MicrophoneTests : GameTest
 {
-	static MicrophoneController Mic(out GameObject player)
-	{
-		player = Make("_GamePlayer");
-		player.AddComponent<AudioSource>();
-		var mic = player.AddComponent<MicrophoneController>();
-		player.SetActive(true);
-		return mic;
-	}
-
 	// Pulse ranges in the log, in order
 	float[] Pulses()
 	{
@@ -23,8 +14,8 @@ public class MicrophoneTests : GameTest
 	public void ToneGivesLevelPitchAndSemitones()
 	{
 		MicrophoneFile(Tone(680f, 2f, 0.5f));
-		GameObject player;
-		var mic = Mic(out player);
+		GameObject player = MicPlayer();
+		var mic = player.GetComponent<MicrophoneController>();
 		var bar = Make("RawMic");
 		bar.AddComponent<GUITexture>().pixelInset = new Rect(10, 20, 200, 16);
 		bar.AddComponent<RawMicAnalyse>().playerPtr = player;
@@ -54,8 +45,7 @@ public class MicrophoneTests : GameTest
 	public void FiltersApplyToTheLevel()
 	{
 		MicrophoneFile(Tone(100f, 2f, 0.5f));
-		GameObject player;
-		var mic = Mic(out player);
+		var mic = MicPlayer().GetComponent<MicrophoneController>();
 		Run(0.5f);
 		float plain = mic.GetDecibels();
 		mic.MicActiveFilter = MicrophoneController.MicFilters.MicFilter_HP;
@@ -91,8 +81,7 @@ public class MicrophoneTests : GameTest
 	public void LightFollowsLevelAndKeysMoveCutOff()
 	{
 		MicrophoneFile(Tone(375f, 3f, 0.5f));
-		GameObject player;
-		Mic(out player);
+		GameObject player = MicPlayer();
 		var voice = Make("Voice", Vector3.zero, player);
 		voice.AddComponent<Light>();
 		voice.AddComponent<LightPulseMicControl>();

@@ -63,14 +63,6 @@ public class RecordingTests : GameTest, IDisposable
 		return Mathf.Sqrt(d.Sum(x => x * x) / d.Length);
 	}
 
-	static void MicPlayer()
-	{
-		var player = Make("_GamePlayer");
-		player.AddComponent<AudioSource>();
-		player.AddComponent<MicrophoneController>();
-		player.SetActive(true);
-	}
-
 	int began; // the microphone's position when the take began: the input's index, in its first second
 
 	// A recorder object beside the player's microphone, hearing a tone; it has been triggered once
