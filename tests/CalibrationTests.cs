@@ -41,13 +41,27 @@ public class CalibrationTests : GameTest
 		var ui = StartScreen();
 		Assert.Equal(ui.ActiveColor, ui.LoadingButtons[2].color); // the countdown from 3
 		RunAt20(25f);
-		Assert.Equal((int)CalibMainMenuUI.CalibUIStates.CalibUI_Done, ui.GetState());
+		Assert.Equal((int)CalibMainMenuUI.CalibUIStates.CalibUI_Inactive, ui.GetState());	// Done, its results logged once
 		float[] expected = { Rms(0.01f), Rms(0.05f), Rms(0.2f), Rms(0.6f), 1f / (Rms(0.6f) - Rms(0.01f)) };
 		float[] saved = new[] { "SilenceProf", "WhisperCalib", "TalkCalib", "ScreamCalib", "SampleMul" }.Select(k => PlayerPrefs.GetFloat(k, -1f)).ToArray();
 		Assert.Equal(expected, saved, (a, b) => Mathf.Abs(a - b) < 0.005f * b);
 		var voice = GameObject.FindObjectOfType<EchoControlMicCalibrated>();
 		Assert.Equal(saved.Take(4), new[] { voice.GetSilenceValue(), voice.GetWhisperValue(), voice.GetTalkValue(), voice.GetScreamValue() });
-		Assert.Contains("[Analytic] Calibration:Success:TotalRedo:Breathe 0", Log);
+		Assert.Single(Log, "[Analytic] Calibration:Success:TotalRedo:Breathe 0");
+	}
+
+	[Fact]
+	public void SecondCalibrationKeepsNothingOfTheFirst()
+	{
+		MicrophoneFile(Levels(0.01f, 0.01f, 0.01f, 0.05f, 0.05f, 0.2f, 0.2f, 0.6f, 0.6f).Take(48000 * 25)
+			.Concat(Levels(0.005f, 0.005f, 0.005f, 0.03f, 0.03f, 0.1f, 0.1f, 0.3f, 0.3f)).ToArray());
+		StartScreen();
+		RunAt20(25f);
+		ClickMenuButton("MainMenu", "Calibration");
+		RunAt20(25f);
+		float[] expected = { Rms(0.005f), Rms(0.03f), Rms(0.1f), Rms(0.3f) };
+		float[] saved = new[] { "SilenceProf", "WhisperCalib", "TalkCalib", "ScreamCalib" }.Select(k => PlayerPrefs.GetFloat(k, -1f)).ToArray();
+		Assert.Equal(expected, saved, (a, b) => Mathf.Abs(a - b) < 0.005f * b);
 	}
 
 	[Fact]

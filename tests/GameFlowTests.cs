@@ -105,9 +105,12 @@ public class GameFlowTests : GameTest
 		Input.SetKey(KeyCode.LeftShift, true); Engine.Frame();
 		Input.SetKey(KeyCode.F1, true); Input.SetKey(KeyCode.F3, true); Engine.Frame();
 		Assert.Contains("i", GUI.shownLabels);
-		Assert.Equal(2, Application.loadedLevel);
+		Assert.Equal(0, Application.loadedLevel);	// back from 2, past the launchpad (1)
+		Input.SetKey(KeyCode.F1, false); Input.SetKey(KeyCode.F3, false);
+		Player();
+		Engine.Frame();
 		Input.SetKey(KeyCode.F4, true); Engine.Frame();
-		Assert.Equal(3, Application.loadedLevel);
+		Assert.Equal(2, Application.loadedLevel);
 	}
 
 	[Fact]

@@ -162,6 +162,6 @@ public class InteractiveTests : GameTest
 		Input.SetAxis("Vertical", 1f);
 		Run(1f);
 		AudioSource echo = Echoes().Single(e => e.clip);
-		Assert.Equal(3f / 8f, echo.volume, 3);
+		Assert.Equal(1f / 8f, echo.volume, 3);	// walking at 3: (3 - 2) / (10 - 2)
 	}
 }

@@ -78,10 +78,13 @@ public class LevelEventTests : GameTest
 		Assert.Equal("unlock", ev.KeySwitch.audio.clip.name);
 		Use();	// cranks the gate up by a third
 		Assert.Equal(new Vector3(0, 1, 10), ev.Door.transform.position, new Near());
+		Assert.True(ev.Door.audio.isPlaying && ev.Door.audio.clip.name == "c1");	// the gate's release sound
 		Run(1f);
 		Assert.False(enemy.GetComponent<EnemyAIScript>().ForceFoundPlayer);
 		Run(0.5f);
-		Assert.Equal(new Vector3(-5, 0, 10), enemy.transform.position);
+		Assert.InRange(Vector3.Distance(new Vector3(-5, 0, 10), enemy.transform.position), 0f, 0.1f);	// warped there, then chasing
+		Run(0.5f);
+		Assert.Single(Log, "PerformEnemyEscape");
 		Assert.True(enemy.GetComponent<EnemyAIScript>().ForceFoundPlayer);
 		Assert.True(ev.EnemyFinalStopArea.collider.enabled);
 		Assert.Contains("chase", Playing(player));

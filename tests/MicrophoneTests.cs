@@ -13,7 +13,7 @@ public class MicrophoneTests : GameTest
 	[Fact]
 	public void ToneGivesLevelPitchAndSemitones()
 	{
-		MicrophoneFile(Tone(680f, 2f, 0.5f));
+		MicrophoneFile(Tone(680f, 2f, 0.5f).Concat(new float[48000]).ToArray());
 		GameObject player = MicPlayer();
 		var mic = player.GetComponent<MicrophoneController>();
 		var bar = Make("RawMic");
@@ -24,8 +24,11 @@ public class MicrophoneTests : GameTest
 		Assert.True(mic.IsMicAlive());
 		Assert.Equal(0.5f / Mathf.Sqrt(2f), mic.GetDecibels(), 3);
 		Assert.InRange(mic.GetPitch(), 675f, 685f);
-		Assert.Equal(8, mic.GetSemitoneDiffFromC4()); // 680 Hz is 7.5 semitones above A4
+		Assert.Equal(17, mic.GetSemitoneDiffFromC4()); // 680 Hz is 16.5 semitones above C4 (261.63 Hz)
 		Assert.Equal(200f * mic.GetDecibels(), bar.guiTexture.pixelInset.width, 3);
+		Run(2f);	// silence: no pitch
+		Assert.Equal(0f, mic.GetPitch());
+		Assert.Equal(0, mic.GetSemitoneDiffFromC4());
 	}
 
 	[Fact]
@@ -70,11 +73,11 @@ public class MicrophoneTests : GameTest
 		Run(1.1f);
 		Assert.Empty(Pulses());
 		Run(3f);
-		// whisper..talk: 5 + ((x - S) / T - S) * 5; talk..: 10 + ((x - T) / Sc - T) * 10, x at most Sc
-		float whisper = 5f + ((0.1f / Mathf.Sqrt(2f) - 0.01f) / 0.15f - 0.01f) * 5f;
-		float talk = 10f + ((0.4f / Mathf.Sqrt(2f) - 0.15f) / 0.4f - 0.15f) * 10f;
-		Assert.Equal(new[] { whisper, talk, 14.75f }, Pulses(), (a, b) => Mathf.Abs(a - b) < 0.02f);
-		Assert.Equal(14.75f, GameObject.FindObjectOfType<SoundEchoPulse>().EndRange, 1);
+		// whisper..talk: 5 + (x - S) / (T - S) * 5; talk..: 10 + (x - T) / (Sc - T) * 10, x at most Sc
+		float whisper = 5f + (0.1f / Mathf.Sqrt(2f) - 0.01f) / (0.15f - 0.01f) * 5f;
+		float talk = 10f + (0.4f / Mathf.Sqrt(2f) - 0.15f) / (0.4f - 0.15f) * 10f;
+		Assert.Equal(new[] { whisper, talk, 20f }, Pulses(), (a, b) => Mathf.Abs(a - b) < 0.02f);
+		Assert.Equal(20f, GameObject.FindObjectOfType<SoundEchoPulse>().EndRange, 1);
 	}
 
 	[Fact]

@@ -17,6 +17,7 @@ namespace UnityEngine
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
 		{
+			if (lengthSamples <= 0) throw new ArgumentException("Length of created clip must be larger than 0");
 			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, data = new float[lengthSamples * channels] };
 		}
 

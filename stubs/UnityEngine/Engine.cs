@@ -388,6 +388,7 @@ namespace UnityEngine
 
 	public static class LayerMask
 	{
-		public static int NameToLayer(string layerName) { return Array.IndexOf(new[] { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" }, layerName); }
+		// Unity's built-in layers, and the game's own layer 8, Player
+		public static int NameToLayer(string layerName) { return Array.IndexOf(new[] { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Player" }, layerName); }
 	}
 }

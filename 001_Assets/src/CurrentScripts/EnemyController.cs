@@ -255,7 +255,7 @@ public class EnemyController : MonoBehaviour
 
 	public void MotionFlinchTrigger()
 	{
-		animator.SetInteger(FlinchTypeTag, UnityEngine.Random.Range(0,1));
+		animator.SetInteger(FlinchTypeTag, UnityEngine.Random.Range(0,2));
 		animator.SetTrigger(FlinchTriggerTag);
 	}
 

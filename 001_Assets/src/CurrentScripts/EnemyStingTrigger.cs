@@ -21,7 +21,7 @@ public class EnemyStingTrigger : MonoBehaviour {
 
     public void OnObjectInView()
     {
-        if (allowPlay)
+        if (allowPlay && enabled)
         {
             if (enemyScript._InGameSeenPlayer)
             {

@@ -37,6 +37,7 @@ public class EnemyStinger : MonoBehaviour {
 			{
 				CurCooldown = 0f;
 				AllowSting = true;
+				stingTrigger.enabled = true;
 			}
 			
 		}
@@ -44,6 +45,13 @@ public class EnemyStinger : MonoBehaviour {
 		if (AllowSting && !IsInPlayerSight)
 		{
 			stingTrigger.enabled = true;
+		}
+
+		if (AllowSting && !stingTrigger.enabled)
+		{
+			// the sting has played: none again until the cooldown is over
+			AllowSting = false;
+			CurCooldown = CooldownTime;
 		}
 
 		if (enemyScript._InGameChasingPlayer && !lastStateSpotted)

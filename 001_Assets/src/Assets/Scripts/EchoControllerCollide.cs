@@ -17,7 +17,7 @@ public class EchoControllerCollide : MonoBehaviour {
 	
 	public void PlayCollisionSound(float velMag, Vector3 pos) {
 		if (velMag < minVelForSound) return;
-		float volume = velMag / (maxVelForSound - minVelForSound);
+		float volume = Mathf.Clamp01((velMag - minVelForSound) / (maxVelForSound - minVelForSound));
 		int index = (int)(Random.value * soundPool.Length);
 		if (index >= soundPool.Length) {
 			index = soundPool.Length-1;

@@ -234,7 +234,7 @@ public class EchoManager : MonoBehaviour {
 				check -= cache_step;
 			}
 			lastTrailIntTime = trailIntTime;
-			cur = lastCheck;
+			lastCheck = cur;
 		}
 		watch.Stop();
 	}
@@ -293,7 +293,7 @@ public class EchoManager : MonoBehaviour {
 		int x = 0;
 		GUILayout.Label ("ConstBuf");
 		foreach (var e in GetBasicEchoEmitters()) {
-			GUILayout.Label (string.Format ("{0}", _InGameGPUData.GetPixel(0,x), e.ToString()));
+			GUILayout.Label (string.Format ("{0} {1}", _InGameGPUData.GetPixel(6,x + 1), e.ToString()));
 			x++;
 		}
 		x = 1;

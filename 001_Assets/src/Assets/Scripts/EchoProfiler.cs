@@ -31,6 +31,7 @@ public class EchoProfiler{
 			}else{
 				UnityEngine.Debug.LogWarning(string.Format("{1} Did not stop profile {0}", name, GetHashCode()));
 				Stop();
+				Start();
 			}
 		}
 		public void Stop(){

@@ -157,15 +157,23 @@ public class PlayerLogic : MonoBehaviour
 					{
 						Application.LoadLevel(loadNo);
 					}
+					else
+					{
+						Application.LoadLevel((loadNo + 1) % Application.levelCount);
+					}
 				}
 				else if(GameClearBackward == true)
 				{
-					int loadNo = (Application.loadedLevel -1) % Application.levelCount; 
+					int loadNo = (Application.loadedLevel -1 + Application.levelCount) % Application.levelCount; 
 					print(string.Format("From {0} Switch level to: {1}", Application.loadedLevel, loadNo));
 					
 					if(loadNo != 1) //skip launchpad
 					{
 						Application.LoadLevel(loadNo);
+					}
+					else
+					{
+						Application.LoadLevel(loadNo - 1);
 					}
 				}
 				else

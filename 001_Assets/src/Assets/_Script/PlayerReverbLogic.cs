@@ -37,8 +37,10 @@ public class PlayerReverbLogic : MonoBehaviour
 				AudioReverbZone reverbzone = GetComponents<AudioReverbZone>()[reverblayer.id];
 				reverbzone.minDistance += reverblayer.minDistVel * Time.deltaTime;
 				reverbzone.maxDistance += reverblayer.maxDistVel * Time.deltaTime;
-				float minDistOffset = Mathf.Abs(reverbzone.minDistance - reverblayer.minDistTarget);
-				if( minDistOffset <= 0.01f)
+				// reached or passed: no distance left to go the way it moves
+				bool minDistReached = (reverblayer.minDistTarget - reverbzone.minDistance) * reverblayer.minDistVel <= 0.0f;
+				bool maxDistReached = (reverblayer.maxDistTarget - reverbzone.maxDistance) * reverblayer.maxDistVel <= 0.0f;
+				if( minDistReached && maxDistReached)
 				{
 					reverbzone.minDistance = reverblayer.minDistTarget; 
 					reverbzone.maxDistance = reverblayer.maxDistTarget; 

@@ -76,9 +76,9 @@ public class EchoControlMicCalibrated: MonoBehaviour
 			if (checkSample>= WhisperCal) {
 				float actualrange;
 					if (checkSample<TalkCal)
-						actualrange=WHISPER_RANGE+(((checkSample-SilenceProfile)/TalkCal)-SilenceProfile)*(TALK_RANGE-WHISPER_RANGE);
+						actualrange=WHISPER_RANGE+((checkSample-SilenceProfile)/(TalkCal-SilenceProfile))*(TALK_RANGE-WHISPER_RANGE);
 					else
-						actualrange=TALK_RANGE+(((checkSample-TalkCal)/ScreamCal)-TalkCal)*(MAX_RANGE-TALK_RANGE);
+						actualrange=TALK_RANGE+((checkSample-TalkCal)/(ScreamCal-TalkCal))*(MAX_RANGE-TALK_RANGE);
 
 				Analytic.LogEvent("Player:VoicePulse",actualrange,transform.position);
 				SoundEffectCreator.CreateSoundEffectEchoObject(false, transform.position, 
@@ -124,11 +124,11 @@ public class EchoControlMicCalibrated: MonoBehaviour
 		}
 		else if (micRange < TalkCal)
 		{
-			CurrentRange = WHISPER_RANGE + (((micRange - SilenceProfile) / TalkCal) - SilenceProfile) * ( TALK_RANGE - WHISPER_RANGE);
+			CurrentRange = WHISPER_RANGE + ((micRange - SilenceProfile) / (TalkCal - SilenceProfile)) * ( TALK_RANGE - WHISPER_RANGE);
 		}
 		else
 		{
-			CurrentRange = TALK_RANGE + (((micRange - TalkCal) / ScreamCal) - TalkCal) * ( MAX_RANGE - TALK_RANGE);
+			CurrentRange = TALK_RANGE + ((micRange - TalkCal) / (ScreamCal - TalkCal)) * ( MAX_RANGE - TALK_RANGE);
 		}
 		
 		

@@ -11,7 +11,7 @@ public class EchoLogic
 
     public static string ColorToHexString(Color c)
     {
-        return String.Format("{0:X}{1:X}{2:X}{3:X}", (int)(c.r * 255), (int)(c.g * 255), (int)(c.b * 255), (int)(c.a * 255));
+        return String.Format("{0:X2}{1:X2}{2:X2}{3:X2}", (int)(c.r * 255), (int)(c.g * 255), (int)(c.b * 255), (int)(c.a * 255));
     }
 
     private static EchoProfiler.Obj EchoAreaActivateProfile = EchoProfiler.Profile("EchoAreaActivate");
@@ -131,12 +131,12 @@ public class EchoLogic
     public static bool SphereAABBCollision(Vector3 spherepos, float sphereradius, Vector3 aabbpos, Vector3 aabbhalfsize)
     {
         Vector3 start = spherepos - aabbpos;
-        if (start.x < (sphereradius + aabbhalfsize.x))
-            return true;
-        if (start.y < (sphereradius + aabbhalfsize.y))
-            return true;
-        if (start.z < (sphereradius + aabbhalfsize.z))
-            return true;
-        return false;
+        if (Mathf.Abs(start.x) >= (sphereradius + aabbhalfsize.x))
+            return false;
+        if (Mathf.Abs(start.y) >= (sphereradius + aabbhalfsize.y))
+            return false;
+        if (Mathf.Abs(start.z) >= (sphereradius + aabbhalfsize.z))
+            return false;
+        return true;
     }
 }

@@ -33,7 +33,7 @@ public class TurnGate : MonoBehaviour {
 				audio.Stop ();
 			}
 		}
-				else
+				else if( audio.loop )
 		{
 			audio.Stop ();
 		}
@@ -66,7 +66,7 @@ public class TurnGate : MonoBehaviour {
 			audio.Stop ();
 			audio.clip = crankingSound[1];
 			audio.Play();
-			audio.loop = true;
+			audio.loop = false;
 		}
 	}
 	

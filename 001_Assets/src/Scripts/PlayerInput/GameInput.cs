@@ -234,7 +234,7 @@ public class GameInput : MonoBehaviour {
 
             Camera currentCamera = transform.GetComponentInChildren<Camera>();
             RaycastHit hitLook;
-            if (Physics.Raycast(currentCamera.transform.position, currentCamera.transform.forward, out hitLook, UseItemRange, LayerMask.NameToLayer("Player")))
+            if (Physics.Raycast(currentCamera.transform.position, currentCamera.transform.forward, out hitLook, UseItemRange, ~(1 << LayerMask.NameToLayer("Player"))))
             {
                 hitObj = hitLook.transform.gameObject;
             }
@@ -409,8 +409,11 @@ public class GameInput : MonoBehaviour {
                     Debug.Log("Pickup Release: " + PickedUpObj.name);
                     Analytic.LogEvent("Pickup:Release:" + PickedUpObj.name, transform.position);
                     ConfigurableJoint cj = PickedUpObj.GetComponent<ConfigurableJoint>();
-                    cj.connectedBody = null;
-                    Destroy(cj);
+                    if (cj)
+                    {
+                        cj.connectedBody = null;
+                        Destroy(cj);
+                    }
 
                     PickedUpObj.BroadcastMessage("SetCarrySound", false, SendMessageOptions.DontRequireReceiver);
 
@@ -456,8 +459,11 @@ public class GameInput : MonoBehaviour {
                 {
                     Debug.Log("Pickup Release: " + PickedUpObj.name);
                     ConfigurableJoint cj = PickedUpObj.GetComponent<ConfigurableJoint>();
-                    cj.connectedBody = null;
-                    Destroy(cj);
+                    if (cj)
+                    {
+                        cj.connectedBody = null;
+                        Destroy(cj);
+                    }
 
                     PickedUpObj.BroadcastMessage("SetCarrySound", false, SendMessageOptions.DontRequireReceiver);
 
@@ -559,6 +565,10 @@ public class GameInput : MonoBehaviour {
                     {
                         FatigueBehavior.CurrentFatigueTime -= FatigueBehavior.FatigueReducPerSec;
                         FatigueBehavior.RecoverTimer -= 1.0f;
+                        if (FatigueBehavior.CurrentFatigueTime <= 0f)
+                        {
+                            FatigueBehavior.CurrentFatigueTime = 0f;
+                        }
                     }
                 }
 
@@ -763,7 +773,8 @@ public class GameInput : MonoBehaviour {
 
     public void SetForcedCrouch(bool force)
     {
-        ForcedCrouch = force;
+        // kept as a reference of the player's own: Update sets ForcedCrouch from the references
+        if (force) AddForcedCrouchRef(gameObject); else RemoveForcedCrouchRef(gameObject);
     }
 
     public void AddForcedCrouchRef(GameObject reference)

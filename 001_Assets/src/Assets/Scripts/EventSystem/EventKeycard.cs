@@ -54,7 +54,7 @@ public class EventKeycard : MonoBehaviour {
 		float movementrange = gate._InGameOpenY - gate._InGameOriginalY;
 		_InGameGateRaise = (gate.transform.position.y - gate._InGameOriginalY) / movementrange;
 		float relvalue = EnemyEscapeWhenGateRaisedPercent;
-		if (relvalue < _InGameGateRaise && relvalue < _InGameGateRaisePrev && !_InGameEnemyHasEscaped)
+		if (relvalue < _InGameGateRaise && relvalue < _InGameGateRaisePrev && !_InGameEnemyHasEscaped && !IsInvoking("PerformEnemyEscape"))
 		{
 			Invoke("PerformEnemyEscape", EnemyEscapeTimeSecs);
 		}

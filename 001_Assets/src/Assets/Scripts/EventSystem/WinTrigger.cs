@@ -6,7 +6,7 @@ public class WinTrigger : MonoBehaviour {
 	
 	void OnTriggerEnter (Collider other)
 	{
-		if (other.gameObject.tag == "Player")
+		if (enabled && other.gameObject.tag == "Player")
 		{
 			(other.gameObject.GetComponent(typeof (PlayerLogic)) as PlayerLogic).GameWin(fadegreen);
 			enabled = false;

@@ -39,7 +39,7 @@ public class MaterialTypeObject : MonoBehaviour
 
 	void OnCollisionEnter(Collision col)
 	{
-		if(!AllowContactSounds)
+		if(!AllowContactSounds || !enabled)
 		{
 			return;
 		}

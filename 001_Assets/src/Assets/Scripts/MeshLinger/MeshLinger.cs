@@ -60,7 +60,7 @@ public class MeshLinger : MonoBehaviour
 	void Update ()
 	{
 		//Check if EchoMonitor has empty echo, if yes, then removes it
-		RemoveUnRefEcho();
+		if(CheckType == TypeOfCheck.Check_Enemy) RemoveUnRefEcho();
 		
 		if(isActive)
 		{
@@ -211,6 +211,7 @@ public class MeshLinger : MonoBehaviour
 			objMat = (Material)Instantiate(meshRender.materials[0]);
 			objMat.SetFloat("_EchoEditOutline",meshRender.materials[0].color.a);
 			objMat.color = new Color(objMat.color.r, objMat.color.g, objMat.color.b, 0.0f);
+			lingerObject.GetComponentInChildren<SkinnedMeshRenderer>().material = objMat;
 			
 			Destroy(lingerObject.GetComponent<MeshLinger>());
 			Destroy(lingerObject.GetComponent<EnemyAIScript>());
@@ -235,7 +236,7 @@ public class MeshLinger : MonoBehaviour
 			Animator enemyAnimator = GetComponent<Animator>();
 			Animator lingerAnimator = lingerObject.GetComponent<Animator>();
 			AnimatorStateInfo stateInfo = enemyAnimator.GetCurrentAnimatorStateInfo(0);
-			lingerAnimator.Play(stateInfo.nameHash, 0, stateInfo.normalizedTime % stateInfo.length);
+			lingerAnimator.Play(stateInfo.nameHash, 0, stateInfo.normalizedTime % 1.0f);
 
 			lingerOBJ.lingerOwner = this;
 

@@ -115,7 +115,7 @@ public class MicAudioClipRecord : MonoBehaviour
 	
 	void Update () 
 	{
-		if(isRecord)
+		if(isRecord && mControl.mPhoneBegin)
 		{
 			ReadFromMic();
 		}

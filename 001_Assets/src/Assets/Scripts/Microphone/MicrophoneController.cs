@@ -12,6 +12,7 @@ public class MicrophoneController : MonoBehaviour
 
 	private const int MAX_READING = 16;
 	private const float FreqA4 = 440.0f;
+	private const float FreqC4 = 261.6256f;
 
 	public MicFilters MicActiveFilter;
 	public bool EnableMicRead = true;
@@ -232,7 +233,7 @@ public class MicrophoneController : MonoBehaviour
 
 	public int GetSemitoneDiffFromC4()
 	{
-		return (mPhoneBegin)? Mathf.CeilToInt((Mathf.Log(pitchValue / FreqA4) / Mathf.Log(2.0f)) * 12) : 0;
+		return (mPhoneBegin && pitchValue > 0.0f)? Mathf.CeilToInt((Mathf.Log(pitchValue / FreqC4) / Mathf.Log(2.0f)) * 12) : 0;
 	}
 
 	public AudioClip GetSampleReading()

@@ -100,6 +100,11 @@ public class MicrophoneStream : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{
+		if(!mControl.mPhoneBegin)
+		{
+			return; //no reading yet: the controller waits for permission, or has no microphone
+		}
+
 		AudioClip clip = mControl.GetSampleReading();
 		int micPos = Microphone.GetPosition(null);
 

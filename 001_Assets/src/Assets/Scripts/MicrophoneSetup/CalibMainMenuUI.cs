@@ -78,6 +78,7 @@ public class CalibMainMenuUI : MonoBehaviour
 				ResetAllButtons();
 				Analytic.LogEvent("Calibration:Start");
 				RedoBreatheCount = RedoTalkCount = RedoShoutCount = 0;
+				mCalib.BeginCalibSetValues();
 
 				SetToState(CalibUIStates.CalibUI_Silent);
 			}
@@ -167,6 +168,7 @@ public class CalibMainMenuUI : MonoBehaviour
 			Analytic.LogEvent("Calibration:Success:WhisperCalib", mCalib.GetWhisperCalib);
 			Analytic.LogEvent("Calibration:Success:TalkCalib", mCalib.GetTalkCalib);
 			Analytic.LogEvent("Calibration:Success:ScreamCalib", mCalib.GetScreamCalib);
+			mCurrentState = CalibUIStates.CalibUI_Inactive; // logged once: wait for the next Begin
 			break;
 		}
 		case CalibUIStates.CalibUI_Wait1:

@@ -108,6 +108,10 @@ public class CalibMicAnalyse : MonoBehaviour
 
 				guiTexture.pixelInset = new Rect(x,y,width,height);
 			}
+			else
+			{
+				guiTexture.pixelInset = new Rect(mXBarInset,mYBarInset,0f,mBarHeight);
+			}
 		}
 	
 	}

@@ -267,6 +267,10 @@ public class CalibrateMic : MonoBehaviour
 	{
 
 		float lightUnit = screamCalib - silenceProfile;
+		if (lightUnit <= 0f)
+		{
+			return; // no range between silence and scream: nothing to save
+		}
 		SampleMultiplier = 1f / lightUnit;
 
 		SaveToProfile();
@@ -342,6 +346,11 @@ public class CalibrateMic : MonoBehaviour
 		talkPeak = float.NegativeInfinity;
 		screamPeak = float.NegativeInfinity;
 		silencePeak = float.NegativeInfinity;
+
+		SilenceSampleArray.Clear();
+		WhisperSampleArray.Clear();
+		TalkSampleArray.Clear();
+		ScreamSampleArray.Clear();
 	}
 
 	private void ChangeLevel()

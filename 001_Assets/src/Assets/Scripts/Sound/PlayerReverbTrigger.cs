@@ -51,6 +51,7 @@ public class PlayerReverbTrigger : MonoBehaviour
 			{
 				revLogic.RemoveReverbLayer(key, fadeOut, TimeOfAction);
 			}
+			allow = !OneTimeTrigger;
 		}
 	}
 }

@@ -61,14 +61,14 @@ public class SoundAnalyser
     // Function to dump all the audio samples from the sound to text file - to allow you to do analysis on it in matlab
     public static void WriteClipSamplesToFile(AudioClip clip, string filename)
     {
-        float[] samples = new float[clip.samples];
+        float[] samples = new float[clip.samples * clip.channels];
         clip.GetData(samples, 0);
 
         FileStream fileStream = new FileStream(filename, FileMode.Create);
         byte[] endOfLineBytes = System.Text.Encoding.ASCII.GetBytes(System.Environment.NewLine);
         int validcount = 0;
         int zerocount = 0;
-        for (int i = 0; i < clip.samples; i++)
+        for (int i = 0; i < samples.Length; i++)
         {
             if (samples[i] == 0)
                 zerocount ++;
@@ -82,7 +82,7 @@ public class SoundAnalyser
         }
 
         fileStream.Write(endOfLineBytes, 0, endOfLineBytes.Length);
-        byte[] remarkLine1Bytes = System.Text.Encoding.ASCII.GetBytes("Total Count : " + clip.samples);
+        byte[] remarkLine1Bytes = System.Text.Encoding.ASCII.GetBytes("Total Count : " + samples.Length);
         fileStream.Write(remarkLine1Bytes, 0, remarkLine1Bytes.Length);
         fileStream.Write(endOfLineBytes, 0, endOfLineBytes.Length);
 

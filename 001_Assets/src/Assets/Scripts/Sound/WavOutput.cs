@@ -38,7 +38,7 @@ public static class WavOutput{
 	
 	private static void WriteClipToFile(FileStream file, AudioClip clip) {
 		// Get the data
-		var samples = new float[clip.samples];
+		var samples = new float[clip.samples * clip.channels];
 
         clip.GetData(samples, 0);
 		
@@ -124,7 +124,7 @@ public static class WavOutput{
 		
 	}
 	public static AudioClip TrimSilence(AudioClip clip, float min) {
-        var samples = new float[clip.samples];
+        var samples = new float[clip.samples * clip.channels];
 
         clip.GetData(samples, 0);
 
@@ -145,7 +145,7 @@ public static class WavOutput{
         }
 
         //RemoveRange(start, end-start)
-        samples.RemoveRange(0, i);
+        samples.RemoveRange(0, Mathf.Min(i - i % channels, samples.Count - channels)); // whole frames; a silent clip keeps one (a clip can't be empty)
         i = samples.Count - 1;
         
         //loop backwards till something > min
@@ -155,10 +155,11 @@ public static class WavOutput{
             }
         }
         //same stuff
+        i += channels - 1 - i % channels; // to the end of its frame
         samples.RemoveRange(i + 1, samples.Count - i - 1);
 
         //create new clip
-        var clip = AudioClip.Create("TempClip", samples.Count, channels, hz, _3D, stream);
+        var clip = AudioClip.Create("TempClip", samples.Count / channels, channels, hz, _3D, stream);
 
         clip.SetData(samples.ToArray(), 0);
         

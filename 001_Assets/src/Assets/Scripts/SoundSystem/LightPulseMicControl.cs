@@ -141,6 +141,7 @@ public class LightPulseMicControl : MonoBehaviour
 		if (ClipToInterval) {
 			float interval = (1.0f - CUT_OFF_MIC) / NumberIntervals;
 			int value = (int)((sample - CUT_OFF_MIC) / interval);
+			value = value < 0 ? 0 : value;
 			finalClippedValue = value * interval;
 		}
 		ManualClipVal = finalClippedValue;

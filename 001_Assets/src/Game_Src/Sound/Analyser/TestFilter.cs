@@ -11,13 +11,13 @@ public class TestFilter : MonoBehaviour{
 		
 		float[] filter;
 		if( filterTest == testFilter.Lowpass ) {
-			filter = SoundFilters.Sound_LowPassFilter( data, 500, 44100 );
+			filter = SoundFilters.Sound_LowPassFilter( data, 500, audio.clip.frequency );
 		} else if ( filterTest == testFilter.Highpass ) {
-			filter = SoundFilters.Sound_HighPassFilter( data, 500, 44100 );
+			filter = SoundFilters.Sound_HighPassFilter( data, 500, audio.clip.frequency );
 		} else {
 			filter = data;
 		}
-		var newClip = AudioClip.Create("Filtered",filter.Length, 1, 44100, false, false );
+		var newClip = AudioClip.Create("Filtered",filter.Length / audio.clip.channels, audio.clip.channels, audio.clip.frequency, false, false );
 		newClip.SetData( filter, 0 );
 		audio.clip = newClip;
 	}

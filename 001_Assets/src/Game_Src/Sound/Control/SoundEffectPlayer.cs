@@ -47,7 +47,7 @@ public class SoundEffectPlayer: MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		var IsAlive = true;
-		if( AliveByDistance ) {
+		if( AliveByDistance && player ) {
 			var dif = player.transform.position - transform.position ;
 			var difRange = dif.magnitude;
 			if( difRange > AliveDistance ) {
@@ -89,6 +89,9 @@ public class SoundEffectPlayer: MonoBehaviour {
 	}
 	
 	void PlayRandomSound( AudioClip[] soundList ) {
+		if( soundList.Length == 0 ) {
+			return;
+		}
 		var rndNumber = (int)(Random.value * soundList.Length);
 		if( rndNumber == soundList.Length ) {
 			rndNumber = soundList.Length -1;

@@ -48,7 +48,7 @@ public class SoundFilterSystem: MonoBehaviour {
 		
 	// Update is called once per frame
 	void Update () {
-		if( ToAutoRun ) {
+		if( ToAutoRun && !GetComponents<AudioSource>()[1].isPlaying ) { //the next filtered part once the last has played
 			AudioSource[] msources = new AudioSource[2];
 			msources = GetComponents<AudioSource>();
 			
@@ -58,7 +58,7 @@ public class SoundFilterSystem: MonoBehaviour {
 			
 			var data = new float[ nsamples ];
 			msources[0].clip.GetData(data, pos);
-			pos += 800;
+			pos += nsamples / nc;
 			
 			if( NodeList.Length > 0 ) {
 				for( var i=0; i<NodeList.Length; ++i ) {
@@ -76,9 +76,10 @@ public class SoundFilterSystem: MonoBehaviour {
 				}
 			}
 			
-			AudioClip clip = AudioClip.Create("Filtered",data.Length, nc, nf, true, false);
+			AudioClip clip = AudioClip.Create("Filtered",data.Length / nc, nc, nf, true, false);
 			clip.SetData(data,0);
 			
+			Destroy(msources[1].clip);
 			msources[1].clip = clip;
 			msources[0].Play();
 			msources[0].mute = true;

@@ -33,6 +33,9 @@ public class SoundJukebox : MonoBehaviour {
 					break;
 				}
 				res = (int)(Random.Range(0f,1f) * size ); //randomize more
+				if( res >= size ) {
+					res = size-1;
+				}
 			}
 		}
 		prevAudioIDs.Add(res);
@@ -72,7 +75,7 @@ public class SoundJukebox : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		if( !Active ) {
+		if( !Active || AudioPool.Length == 0 ) {
 			return;
 		}
 		if( !audio.isPlaying ) { //not playing = ready to play;

@@ -17,7 +17,7 @@ public class SoundPassThroughTrigger : MonoBehaviour {
 	
 	void OnTriggerEnter(Collider col) {
 		if( !referenceObj ) {
-			var isPlayerEnemy = false;
+			var isPlayerEnemy = !ControllersOnly;
 			if( ControllersOnly ) {
 				if( col.gameObject.GetComponent<CharacterController>() ) {
 					isPlayerEnemy = true;

@@ -20,6 +20,9 @@ public class TriggerLockedDoor : MonoBehaviour {
 			return -1;
 		}
 		var res = (int)(Random.Range(0f,1f) * size );
+		if( res >= size ) {
+			res = size-1;
+		}
 		return res;
 	}
 	

@@ -382,7 +382,7 @@ public class EnemyAIScript : MonoBehaviour
 
 		if (_InGameAtStopArea)
 		{
-			ResolveStopAreaCollide();
+			ResolveStopAreaCollide().MoveNext();
 		}
 
 		if (navmeshagent.hasPath)
@@ -583,7 +583,7 @@ public class EnemyAIScript : MonoBehaviour
 	{
 		print("JustReachedInvestigatePoint");
 		_InGameTimeout = LostTimeout;
-		SetLookToFrontDirection();
+		SetLookToFrontDirection().MoveNext();
 		yield return true;
 	}
 
@@ -839,7 +839,7 @@ public class EnemyAIScript : MonoBehaviour
 
 	IEnumerator IsTriggeredOutOfArea()
 	{
-		yield return IsTriggeredTrue(_InGameInValidArea, _InGameInValidAreaPrev, "Enemy:TriggerOutOfArea");
+		yield return IsTriggeredTrue(!_InGameInValidArea, !_InGameInValidAreaPrev, "Enemy:TriggerOutOfArea");
 	}
 
 	IEnumerator ResolveStopAreaCollide()

@@ -24,6 +24,11 @@ public class ObjectTriggerSound : MonoBehaviour
 
 	void OnObjectTriggered()
 	{
+		if(!enabled)
+		{
+			return;
+		}
+
 		bool processSound = true;
 
 		if(TriggerOnce)

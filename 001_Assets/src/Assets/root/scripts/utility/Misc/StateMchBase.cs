@@ -68,7 +68,8 @@ public class StateMch {
             // Try to Set Next State .
             try
             {
-                NextState.Enter();
+                if (NextState.Enter != null)
+                    NextState.Enter();
             }
             catch (System.Exception e)
             { UnityEngine.Debug.LogException(e); }
