@@ -152,6 +152,15 @@ public class EchoTests : GameTest
 	}
 
 	[Fact]
+	public void SphereMeetsABoxOnlyWhenItReachesItOnEveryAxis()
+	{
+		Vector3 box = new Vector3(10, 0, 0), half = Vector3.one;
+		Assert.True(EchoLogic.SphereAABBCollision(new Vector3(12.5f, 0.5f, 0), 2f, box, half));
+		Assert.False(EchoLogic.SphereAABBCollision(Vector3.zero, 2f, box, half));	// far on the negative side
+		Assert.False(EchoLogic.SphereAABBCollision(new Vector3(10, 5, 0), 2f, box, half));	// over it on x and z only
+	}
+
+	[Fact]
 	public void EchoSourceGrowsToAReactorUntilItsDurationEnds()
 	{
 		Manager();

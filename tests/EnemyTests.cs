@@ -135,6 +135,7 @@ public class EnemyTests : GameTest
 		GameObject copy = Assert.Single(linger.LingerList);
 		Assert.Null(copy.GetComponent<EnemyAIScript>());
 		Material mat = copy.GetComponentInChildren<SkinnedMeshRenderer>().materials[0];
+		Assert.Equal(new[] { 1f, 0f }, new[] { mat.GetFloat("_EchoEditOutline"), mat.color.a });	// outlined by the enemy's alpha, itself clear
 		float before = mat.GetFloat("_OutlineMaxIntensity");
 		Run(1f);
 		Assert.Equal(before - 0.5f, mat.GetFloat("_OutlineMaxIntensity"), 2);
@@ -150,6 +151,38 @@ public class EnemyTests : GameTest
 		Run(0.5f);
 		Assert.False(area);
 		Assert.Empty(linger.LingerList);
+		GameObject statue = Make("Statue");	// no enemy to watch: it only hides its mesh
+		statue.AddComponent<SkinnedMeshRenderer>();
+		statue.AddComponent<MeshLinger>();
+		statue.SetActive(true);
+		Run(0.1f);
+		Assert.DoesNotContain(Log, l => l.StartsWith("NullReferenceException"));
+	}
+
+	[Fact]
+	public void AnimationCueFiresWhereTheLoopWrapsBetweenFrames()
+	{
+		GameObject walker = Make("Walker");
+		walker.AddComponent<AnimatorSound>().FuncCues = new[] { new AnimatorSound.CueFunc { name = "Motion.Walk", time = 0.95f, CallFunc = "Step" } };
+		walker.GetComponent<Animator>().Play("Motion.Walk");
+		walker.SetActive(true);
+		for (int i = 0; i < 5; i++) Engine.Frame(0.3f);	// from 0.9 to 1.2 the time loops past the cue
+		Assert.Single(Log, "SendMessage:Step");
+	}
+
+	[Fact]
+	public void LeavingItsAreaStopsIt()
+	{
+		Level.BuildSettings();
+		Level.BuildPlayer(new Vector3(0, 1, -10));
+		GameObject area = Make("Area", new Vector3(6, 0, 0));
+		area.AddComponent<BoxCollider>().size = new Vector3(4, 4, 4);
+		area.collider.isTrigger = true;
+		area.SetActive(true);
+		GameObject enemy = Level.BuildEnemy(new Vector3(6, 0, 0), new Vector3(6, 0, 6));
+		enemy.GetComponent<EnemyAIScript>().InsideArea = area;
+		Run(3f);
+		Assert.Equal(new[] { "[Analytic] Enemy:TriggerOutOfArea (6.0, 0.0, 2.0)" }, Log.Where(l => l.StartsWith("[Analytic] Enemy:TriggerOutOfArea")));
 	}
 
 	[Fact]
@@ -165,7 +198,8 @@ public class EnemyTests : GameTest
 		var stinger = enemy.AddComponent<EnemyStinger>();
 		stinger.spottedAmbStart = Clip("spotted", 2f); stinger.enemyScript = ai; stinger.ambPlayer = amb;
 		var sting = enemy.AddComponent<EnemyStingTrigger>();
-		sting.AmbClipPool = new[] { Clip("sting", 2f) }; sting.enemyScript = ai; sting.playerAmb = amb;
+		sting.AmbClipPool = new[] { Clip("sting", 0.5f) }; sting.enemyScript = ai; sting.playerAmb = amb;
+		stinger.CooldownTime = 1.5f;
 		enemy.AddComponent<ObjectTriggerViewport>();
 		enemy.SetActive(true);
 		System.Func<string[]> playing = () => amb.GetComponents<AudioSource>().Where(s => s.isPlaying).Select(s => s.clip.name).ToArray();
@@ -174,10 +208,14 @@ public class EnemyTests : GameTest
 		Echo(new Vector3(0, 1, 0), 5f, true);
 		Run(0.5f);
 		Assert.Equal(new[] { "spotted" }, playing());
-		Input.SetAxis("Mouse X", 6f);	// the player looks away and back
-		Run(0.2f);
-		Input.SetAxis("Mouse X", 0f);
-		Run(0.1f);
+		System.Action lookAwayAndBack = () => { Input.SetAxis("Mouse X", 6f); Run(0.2f); Input.SetAxis("Mouse X", 0f); Run(0.1f); };
+		lookAwayAndBack();
 		Assert.Equal(new[] { "spotted", "sting" }, playing());
+		Run(0.5f);	// the sting is over, its cooldown not
+		lookAwayAndBack();
+		Assert.DoesNotContain("sting", playing());
+		Run(1f);
+		lookAwayAndBack();
+		Assert.Contains("sting", playing());
 	}
 }

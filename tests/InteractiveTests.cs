@@ -77,6 +77,23 @@ public class InteractiveTests : GameTest
 	}
 
 	[Fact]
+	public void WithoutAContactManagerACrateIsSilentButTheBottleStillClinks()
+	{
+		Level.BuildSettings();
+		GameObject.Find("_ContactManager").SetActive(false);
+		GameObject bottle = Bottle(new Vector3(0, 1, 2), false), crate = Make("Crate", new Vector3(0, 0.5f, 3));
+		crate.AddComponent<BoxCollider>();
+		crate.AddComponent<MaterialTypeObject>();
+		crate.SetActive(true);
+		bottle.SetActive(true);
+		Run(0.1f);
+		Hit(crate, bottle, 5f, Vector3.zero);
+		Hit(bottle, crate, 5f, Vector3.zero);
+		Assert.Equal(new[] { "clink" }, Echoes().Select(e => e.clip.name));
+		Assert.DoesNotContain(Log, l => l.StartsWith("NullReferenceException"));
+	}
+
+	[Fact]
 	public void CarriedBottleKnocksQuietlyAndUnharmed()
 	{
 		Level.BuildSettings();

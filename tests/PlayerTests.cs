@@ -114,6 +114,25 @@ public class PlayerTests : GameTest
 		Run(2f);
 		Assert.Equal(0.6f, eye.localPosition.y, 3);
 		Assert.Equal(8f - 0.8f, input.FatigueBehavior.CurrentFatigueTime, 3);
+		Run(20f);	// rested: no fatigue, and none owed
+		Assert.Equal(0f, input.FatigueBehavior.CurrentFatigueTime);
+	}
+
+	[Fact]
+	public void WithNoRigidbodyToJoinACarriedObjectIsStillThrownAndDropped()
+	{
+		GameObject player = Player();
+		player.GetComponent<GameInput>().UseItemRange = 3f;
+		Object.Destroy(player.rigidbody);
+		GameObject bottle = Box("Bottle", typeof(Obtainable), typeof(Rigidbody));
+		Press(b => Input.SetMouseButton(0, b));	// carried, with no joint
+		Press(b => Input.SetMouseButton(0, b));	// thrown
+		Assert.Null(bottle.transform.parent);
+		Assert.True(bottle.rigidbody.useGravity);
+		Press(b => Input.SetMouseButton(0, b));
+		Press(b => Input.SetMouseButton(1, b));	// dropped
+		Assert.Null(bottle.transform.parent);
+		Assert.DoesNotContain(Log, l => l.StartsWith("NullReferenceException"));
 	}
 
 	[Fact]
