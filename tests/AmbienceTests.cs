@@ -92,6 +92,9 @@ public class AmbienceTests : GameTest
 		}
 		var remove = Trigger<PlayerReverbTrigger>(15);
 		remove.key = "hall"; remove.TriggerAction = ReverbTriggerAction.ReverbTrigger_Remove; remove.TimeOfAction = 1f;
+		var widen = Trigger<PlayerReverbTrigger>(-10);
+		widen.key = "hall"; widen.TriggerAction = ReverbTriggerAction.ReverbTrigger_Modify; widen.preset = AudioReverbPreset.Cave;
+		widen.TargetMinDist = 10; widen.TargetMaxDist = 30; widen.TimeOfAction = 1f;
 		Walk(5, 0.5f);
 		AudioReverbZone zone = player.GetComponent<AudioReverbZone>();
 		Assert.Equal(AudioReverbPreset.Cave, zone.reverbPreset);
@@ -103,12 +106,17 @@ public class AmbienceTests : GameTest
 		Assert.Equal(20f, zone.maxDistance, 3);
 		Walk(15, 0.1f);	// removed at once (no fade), though it grew before
 		Assert.Empty(player.GetComponents<AudioReverbZone>());
-		remove.fadeOut = true;
+		remove.fadeOut = true; remove.OneTimeTrigger = true; remove.TimeOfAction = 0.875f;	// one-time now; fading steps that pass 0
 		Walk(5, 1.1f);
 		Walk(15, 0.5f);
 		Assert.InRange(player.GetComponent<AudioReverbZone>().minDistance, 4f, 6f);
 		Walk(0, 0.6f);
 		Assert.Empty(player.GetComponents<AudioReverbZone>());
+		Walk(5, 1.1f);
+		Walk(-10, 0.5f);	// only the max distance changes, over the time
+		Assert.InRange(player.GetComponent<AudioReverbZone>().maxDistance, 24f, 26f);
+		Walk(15, 1f);	// the one-time trigger acted already
+		Assert.Equal(30f, Assert.Single(player.GetComponents<AudioReverbZone>()).maxDistance, 3);
 	}
 
 	[Fact]
@@ -169,6 +177,26 @@ public class AmbienceTests : GameTest
 		Assert.True(bell.audio.isPlaying);
 		Run(0.2f);
 		Assert.False(bell);
+	}
+
+	[Fact]
+	public void WithoutAPlayerSoundEffectsPlayAndAPassThroughTriggerSoundsForAnyObject()
+	{
+		Level.BuildSettings();
+		GameObject drips = Make("Drips", new Vector3(10, 1, 0));
+		var sfx = drips.AddComponent<SoundEffectPlayer>();
+		sfx.AudioPool = new[] { Clip("drip", 0.2f) };
+		sfx.Interval = 1f;
+		drips.SetActive(true);
+		var pass = Trigger<SoundPassThroughTrigger>(5);
+		pass.clipPool = new[] { Clip("creak", 0.3f) };
+		pass.ControllersOnly = false;
+		GameObject crate = Make("Crate", new Vector3(5, 1, 0));
+		crate.AddComponent<BoxCollider>();
+		crate.AddComponent<Rigidbody>();
+		crate.SetActive(true);
+		Run(1.1f);	// the crate's creak at once, a drip after the interval
+		Assert.Equal(new[] { 5f, 10f }, Echoes().Select(e => e.transform.position.x).OrderBy(x => x));
 	}
 
 	[Fact]
