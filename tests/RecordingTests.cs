@@ -22,12 +22,12 @@ public class RecordingTests : GameTest, IDisposable
 		base.Dispose();
 	}
 
-	// The 16-bit mono samples of a WAV file, after checking its header
-	static float[] ReadWav(string file, int rate = 48000)
+	// The 16-bit samples of a WAV file (channels interleaved), after checking its header
+	static float[] ReadWav(string file, int rate = 48000, short channels = 1)
 	{
 		byte[] b = File.ReadAllBytes(file);
 		Assert.Equal("RIFFWAVEfmt data", System.Text.Encoding.ASCII.GetString(b, 0, 4) + System.Text.Encoding.ASCII.GetString(b, 8, 8) + System.Text.Encoding.ASCII.GetString(b, 36, 4));
-		Assert.Equal(new short[] { 1, 1, 16 }, new[] { BitConverter.ToInt16(b, 20), BitConverter.ToInt16(b, 22), BitConverter.ToInt16(b, 34) });
+		Assert.Equal(new short[] { 1, channels, 16 }, new[] { BitConverter.ToInt16(b, 20), BitConverter.ToInt16(b, 22), BitConverter.ToInt16(b, 34) });
 		Assert.Equal(rate, BitConverter.ToInt32(b, 24));
 		Assert.Equal(b.Length - 44, BitConverter.ToInt32(b, 40));
 		return Enumerable.Range(0, (b.Length - 44) / 2).Select(i => BitConverter.ToInt16(b, 44 + 2 * i) / 32768f).ToArray();
@@ -54,6 +54,20 @@ public class RecordingTests : GameTest, IDisposable
 		float[] read = ReadWav(file), tone = voice.Skip(4801).Take(read.Length).ToArray();
 		Assert.Equal(24000 - 1, read.Length);
 		Assert.Equal(tone, read, (a, b) => Math.Abs(a - b) < 1e-4f);
+		// a silent take: one silent sample is kept
+		File.Delete(file);
+		MicrophoneFile(new float[4800]);
+		recorder.SendMessage("BeginRecord");
+		Run(0.1f);
+		recorder.SendMessage("EndRecord");
+		Assert.DoesNotContain(Log, l => l.Contains("Exception"));
+		Assert.Equal(new[] { 0f }, ReadWav(Directory.GetFiles(dir, "Recording_*.wav").Single()));
+		// a stereo clip: every sample of its frames from the first sounding to the last, silent ones at each end trimmed
+		float[] stereo = Enumerable.Range(0, 2000).Select(i => i / 2 < 100 || i / 2 >= 900 ? 0f : i % 2 == 0 ? (i / 2 - 100) / 1000f : (899 - i / 2) / 1000f).ToArray();
+		var clip = AudioClip.Create("stereo", 1000, 2, 48000, false, false);
+		clip.SetData(stereo, 0);
+		WavOutput.SaveToFile("Stereo", clip);
+		Assert.Equal(stereo.Skip(200).Take(1600), ReadWav("Stereo.wav", 48000, 2), (a, b) => Math.Abs(a - b) < 1e-4f);
 	}
 
 	static float Rms(AudioClip clip)
@@ -118,6 +132,25 @@ public class RecordingTests : GameTest, IDisposable
 		Assert.True(recorder.audio.isPlaying);
 	}
 
+	// The player's microphone and a MicrophoneStream, half a second on
+	static void Stream()
+	{
+		MicPlayer();
+		var stream = Make("Stream");
+		stream.AddComponent<AudioSource>();
+		stream.AddComponent<MicrophoneStream>();
+		stream.SetActive(true);
+		Run(0.5f);
+	}
+
+	[Fact]
+	public void StreamWaitsWithoutMicrophone()
+	{
+		Stream();
+		Assert.Contains("[Microphone]No existing Microphone Attached.", Log);
+		Assert.DoesNotContain(Log, l => l.Contains("Exception"));
+	}
+
 	[Fact]
 	public void StreamKeysHAndJWriteWavAndSampleDump()
 	{
@@ -125,12 +158,7 @@ public class RecordingTests : GameTest, IDisposable
 		voice[0] = 0.25f; // not trimmed off the start
 		float[] rising = Enumerable.Range(0, 6 * 48000).Select(i => 0.1f + i / 480000f).ToArray(); // from 1 s on
 		MicrophoneFile(voice.Concat(new float[36000]).Concat(rising).ToArray());
-		MicPlayer();
-		var stream = Make("Stream");
-		stream.AddComponent<AudioSource>();
-		stream.AddComponent<MicrophoneStream>();
-		stream.SetActive(true);
-		Run(0.5f);
+		Stream();
 		Input.SetKey(KeyCode.H, true);
 		Engine.Frame();
 		// the microphone's second so far: the voice, then silence trimmed off the end
@@ -176,6 +204,18 @@ public class RecordingTests : GameTest, IDisposable
 		var spectrum = new float[1024];
 		filtered.GetSpectrumData(spectrum, 0, FFTWindow.BlackmanHarris);
 		Assert.InRange(SoundAnalyser.AnalysePitchValue(spectrum, 0.002f), 590f, 610f);
+		// the part plays through; then the next 44100 samples, filtered alike, and the last part destroyed
+		AudioClip first = filtered.clip;
+		Run(0.2f);
+		Assert.Same(first, filtered.clip);
+		Assert.InRange(filtered.timeSamples, 13000, 14400);
+		Run(0.25f);
+		Assert.True(first == null);
+		var next = new float[44100];
+		source.clip.GetData(next, 44100);
+		var played = new float[44100 / 2];
+		filtered.clip.GetData(played, 0);
+		Assert.Equal(SoundFilters.Sound_KeyChange(SoundFilters.Sound_LowPassFilter(next, 1000f, 48000), 12, 48000), played);
 	}
 
 	// The level of a tone after TestFilter's filter at 500 Hz
