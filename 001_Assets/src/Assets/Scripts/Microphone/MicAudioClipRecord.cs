@@ -115,7 +115,7 @@ public class MicAudioClipRecord : MonoBehaviour
 	
 	void Update () 
 	{
-		if(isRecord && mControl.mPhoneBegin)
+		if(isRecord)
 		{
 			ReadFromMic();
 		}
