@@ -12,7 +12,6 @@ public class MicrophoneController : MonoBehaviour
 
 	private const int MAX_READING = 16;
 	private const float FreqA4 = 440.0f;
-	private const float FreqC4 = 261.6256f;
 
 	public MicFilters MicActiveFilter;
 	public bool EnableMicRead = true;
@@ -233,7 +232,7 @@ public class MicrophoneController : MonoBehaviour
 
 	public int GetSemitoneDiffFromC4()
 	{
-		return (mPhoneBegin && pitchValue > 0.0f)? Mathf.CeilToInt((Mathf.Log(pitchValue / FreqC4) / Mathf.Log(2.0f)) * 12) : 0;
+		return (mPhoneBegin && pitchValue > 0.0f)? Mathf.CeilToInt((Mathf.Log(pitchValue / FreqA4) / Mathf.Log(2.0f)) * 12 + 9) : 0; // C4 is 9 semitones below A4
 	}
 
 	public AudioClip GetSampleReading()

@@ -48,9 +48,12 @@ public class SoundFilterSystem: MonoBehaviour {
 		
 	// Update is called once per frame
 	void Update () {
-		if( ToAutoRun && !GetComponents<AudioSource>()[1].isPlaying ) { //the next filtered part once the last has played
+		if( ToAutoRun ) {
 			AudioSource[] msources = new AudioSource[2];
 			msources = GetComponents<AudioSource>();
+			if( msources[1].isPlaying ) {
+				return; //the next filtered part once the last has played
+			}
 			
 			var nc = msources[0].clip.channels;
 			var nf = msources[0].clip.frequency;
