@@ -39,7 +39,7 @@ public class BehaviourMch {
         protected void UpdateStats(object r){
             try{
                 Result = (bool)r;
-                Weight = Result? 255 : -255;
+                Weight = Result? PASSCOLOR : FAILCOLOR;
             }catch{}
         }
 	}

@@ -40,7 +40,7 @@ public class EnemyAIScript : MonoBehaviour
 	}
 
 	private const string HeadName = "Bip001/Bip001 Pelvis/Bip001 Spine/Bip001 Spine1/Bip001 Neck/Bip001 Head";
-	private const string PlayerVisiblityName = "Visibility";
+	private const string PlayerVisibilityName = "Visibility";
 	public State StartState = State.PETROL;
 	public State AfterAlert = State.PETROL;
 	public IdleState IdleAnim = IdleState.IDLE;
@@ -87,7 +87,7 @@ public class EnemyAIScript : MonoBehaviour
 	private GameObject _InGamePlayer;
 	private PlayerLogic _InGamePlayerLogic;
 	private EnemyController self;
-	private EchoLocateReactive _InGamePlayerVisibilty;
+	private EchoLocateReactive _InGamePlayerVisibility;
 	private Transform _InGameHead;
 
 	private BehaviourMachine behaviourMachine;
@@ -155,13 +155,13 @@ public class EnemyAIScript : MonoBehaviour
 		// prevent looking too much downwards
 		Vector3 fvec = transform.TransformDirection(Vector3.forward);
 		Vector3 svec = transform.TransformDirection(Vector3.right);
-		float _InGameForaDotP = Vector3.Dot(fvec, _InGameLookDir);
+		float _InGameForwardDotP = Vector3.Dot(fvec, _InGameLookDir);
 		float _InGameStrafeDotP = Vector3.Dot(svec, _InGameLookDir);
-		_InGameForaDotP = Mathf.Max(HeadTurnClamp, _InGameForaDotP);
+		_InGameForwardDotP = Mathf.Max(HeadTurnClamp, _InGameForwardDotP);
 		
-		Vector3 LookDirNoVerical = fvec * _InGameForaDotP + svec * _InGameStrafeDotP;
-		LookDirNoVerical.y = _InGameLookDir.y;
-		_InGameLookDir = LookDirNoVerical;
+		Vector3 LookDirNoVertical = fvec * _InGameForwardDotP + svec * _InGameStrafeDotP;
+		LookDirNoVertical.y = _InGameLookDir.y;
+		_InGameLookDir = LookDirNoVertical;
 
 		if (ForceTurnWhenNotMoving && IsNotWalking())
 		{
@@ -284,7 +284,7 @@ public class EnemyAIScript : MonoBehaviour
 		try
 		{
 			_InGamePlayer = GameObject.FindGameObjectWithTag("Player");
-			_InGamePlayerVisibilty = _InGamePlayer.transform.Find(PlayerVisiblityName).gameObject.GetComponent<EchoLocateReactive>();
+			_InGamePlayerVisibility = _InGamePlayer.transform.Find(PlayerVisibilityName).gameObject.GetComponent<EchoLocateReactive>();
 			_InGamePlayerLogic = _InGamePlayer.GetComponent<PlayerLogic>();
 			_InGameStdAccel = navmeshagent.acceleration;
 			// use inside area, zero rotation or else the calculation is gone wrong
@@ -498,7 +498,7 @@ public class EnemyAIScript : MonoBehaviour
 		yield return true;
 	}
 
-	const float StopAcceleraton = 999.0f;
+	const float StopAcceleration = 999.0f;
 
 	IEnumerator SetIdling()
 	{
@@ -510,7 +510,7 @@ public class EnemyAIScript : MonoBehaviour
 
 	IEnumerator StopMovement()
 	{
-		navmeshagent.acceleration = StopAcceleraton;
+		navmeshagent.acceleration = StopAcceleration;
 		navmeshagent.Stop();
 		navmeshagent.ResetPath();
 
@@ -647,7 +647,7 @@ public class EnemyAIScript : MonoBehaviour
 			return false;
 		}
 
-		if (_InGamePlayerVisibilty.mIntensity < PlayerMinVisible) // must not be too invisible
+		if (_InGamePlayerVisibility.mIntensity < PlayerMinVisible) // must not be too invisible
 		{
 			return false;
 		}
@@ -658,7 +658,7 @@ public class EnemyAIScript : MonoBehaviour
 			return false;
 		}
 		float DotP = Vector3.Dot(_InGameLookDir.normalized, direction.normalized); // must be in FOV
-		float deg = (180.0f / Mathf.PI) * Mathf.Acos(DotP);
+		float deg = Mathf.Rad2Deg * Mathf.Acos(DotP);
 		if (deg > FOVDeg)
 		{
 			return false;
@@ -759,7 +759,7 @@ public class EnemyAIScript : MonoBehaviour
 			yield return false;
 		}
 
-		if (_InGamePlayerVisibilty.mIntensity < PlayerMinVisible)
+		if (_InGamePlayerVisibility.mIntensity < PlayerMinVisible)
 		{
 			yield return false;
 		}
@@ -857,8 +857,7 @@ public class EnemyAIScript : MonoBehaviour
 
 	bool FindBlockerHit(ref RaycastHit hit, Collider cc, Ray ray, float dist)
 	{
-		bool ins = cc.Raycast(ray, out hit, dist * 1.1f);
-		return ins;
+		return cc.Raycast(ray, out hit, dist * 1.1f);
 	}
 
 	void FindBlockerHit(Collider cc)

@@ -9,14 +9,14 @@ public class SoundReaction : UnityEngine.MonoBehaviour {
 	public virtual void Start() {
 	}
 	public virtual float GetVolume() {
-		return (float)audioRef.light.range;
+		return audioRef.light.range;
 	}
 	public virtual void Update() {
-		UnityEngine.MonoBehaviour.print((object)(((object)this.GetVolume())));
+		print(GetVolume());
 		if (this.GetVolume() > volumeMin && this.GetVolume() < volumeCap) {
-			UnityEngine.Vector3 t = ((UnityEngine.Component)this).gameObject.transform.position;
-			t.x = (t.x - (0.1F * (float)direction));
-			((UnityEngine.Component)this).gameObject.transform.position = t;
+			UnityEngine.Vector3 t = transform.position;
+			t.x = t.x - 0.1F * direction;
+			transform.position = t;
 		}
 	}
 	public virtual void Main() {

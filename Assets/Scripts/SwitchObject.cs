@@ -8,7 +8,7 @@ public class SwitchObject : UnityEngine.MonoBehaviour {
 	public virtual void Update() {
 	}
 	public virtual void TestPress() {
-		UnityEngine.Debug.Log((object)"Switch Pressed");
+		UnityEngine.Debug.Log("Switch Pressed");
 	}
 	public virtual void Main() {
 	}

@@ -8,12 +8,12 @@ public class TiedObject : UnityEngine.MonoBehaviour {
 		return false;
 	}
 	public virtual float testfunc(float a) {
-		return (float)a;
+		return a;
 	}
 	public virtual void RunAnimation() {
 		if (animationDone == false) {
 			float x = 100f;
-			x = testfunc((float)x);
+			x = testfunc(x);
 		}
 	}
 	public virtual void Main() {

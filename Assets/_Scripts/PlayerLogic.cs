@@ -196,7 +196,7 @@ public class PlayerLogic : MonoBehaviour
 	
 	public void DoGameFadeOut()
 	{
-		Fade fade = GameObject.Find("~BlackScreen").GetComponent<Fade>() as Fade;
+		Fade fade = GameObject.Find("~BlackScreen").GetComponent<Fade>();
 		fade.TargetAlpha = 1.0f;
 		fade.FadeSpeed = 1.0f/GameOverTimeout;
 		fade.enabled = true;
@@ -262,7 +262,7 @@ public class PlayerLogic : MonoBehaviour
 		if(_InGameEaten)
 			return;
 		
-		AmbientSoundPlayer ambientsoundplayer = GetComponentInChildren<AmbientSoundPlayer>() as AmbientSoundPlayer;
+		AmbientSoundPlayer ambientsoundplayer = GetComponentInChildren<AmbientSoundPlayer>();
 		if(ambientsoundplayer)
 		{
 			ambientsoundplayer.RemoveAllAmbience();
@@ -273,14 +273,14 @@ public class PlayerLogic : MonoBehaviour
 		if (enemysound) enemysound.Stop();
 		_InGameEaten = true;
 		
-		Fade fade = GameObject.Find("~Red").GetComponent<Fade>() as Fade;
+		Fade fade = GameObject.Find("~Red").GetComponent<Fade>();
 		fade.CurrentAlpha = 0.5f;
 		
 		fade.TargetAlpha = 0.0f;
 		fade.FadeSpeed = 1.0f/GameOverTimeout;
 		fade.enabled = true;
 		
-		Fade fade2 = GameObject.Find("~BlackScreen").GetComponent<Fade>() as Fade;
+		Fade fade2 = GameObject.Find("~BlackScreen").GetComponent<Fade>();
 		fade2.CurrentAlpha = 1.0f;
 	}
 
@@ -307,7 +307,7 @@ public class PlayerLogic : MonoBehaviour
 		
 		if(green)
 		{
-			Fade fade = GameObject.Find("~Win").GetComponent<Fade>() as Fade;
+			Fade fade = GameObject.Find("~Win").GetComponent<Fade>();
 			fade.TargetAlpha = 0.5f;
 			fade.enabled = true;
 			Invoke("FadeOutWinSplash", 2.0f);

@@ -226,7 +226,7 @@ public class MeshLinger : MonoBehaviour
 			Destroy(lingerObject.GetComponent<ObjectTriggerViewport>());
 			Destroy(lingerObject.GetComponent<EnemyStingTrigger>());
 			
-			MeshLingerObject lingerOBJ = (MeshLingerObject)lingerObject.AddComponent<MeshLingerObject>();
+			MeshLingerObject lingerOBJ = lingerObject.AddComponent<MeshLingerObject>();
 			
 			lingerOBJ.LingerTime = TimeOfLinger;
 			

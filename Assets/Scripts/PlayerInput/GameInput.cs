@@ -61,7 +61,7 @@ public class GameInput : MonoBehaviour {
     bool IsGameOver = false;
 
     private CharControlMotor motor;
-    private CharFPSInputControl fpsMotor;
+    private CharFPSInputControl fpsInput;
     private EchoControlMicCalibrated mEchoControl;
 	private MainMenu mMainMenu;
     public GUISkin customSkin;
@@ -82,8 +82,8 @@ public class GameInput : MonoBehaviour {
         mEchoControl = GetComponentInChildren<EchoControlMicCalibrated>();
         if (!mEchoControl) { enabled = false; return; }
 
-        fpsMotor = GetComponent<CharFPSInputControl>();
-        if (!fpsMotor) { enabled = false; return; }
+        fpsInput = GetComponent<CharFPSInputControl>();
+        if (!fpsInput) { enabled = false; return; }
 
         charControl = GetComponent<CharacterController>();
         if (!charControl) { enabled = false; return; }
@@ -576,10 +576,9 @@ public class GameInput : MonoBehaviour {
                 {
                     float timeOverSafe = FatigueBehavior.CurrentFatigueTime - FatigueBehavior.SafeTime;
                     float maxTimeOverSafe = FatigueBehavior.MaxFatigueTime - FatigueBehavior.SafeTime;
-                    float fatiquePercentage = (1 - FatigueBehavior.MaxSpeedPercentAtFatique) * (timeOverSafe / maxTimeOverSafe);
+                    float fatiguePercentage = (1 - FatigueBehavior.MaxSpeedPercentAtFatique) * (timeOverSafe / maxTimeOverSafe);
 
-                    float StepPercentage = 1.0f - fatiquePercentage;
-                    chParam.SpeedReduction = StepPercentage;
+                    chParam.SpeedReduction = 1.0f - fatiguePercentage;
                 }
                 else
                 {
@@ -731,21 +730,21 @@ public class GameInput : MonoBehaviour {
     CharacterController charControl = null;
     public void OnControllerColliderHit(ControllerColliderHit hit)
     {
-        Rigidbody test = hit.collider.attachedRigidbody;
-        EchoControllerCollide echcolController;
-        if (!test)
+        Rigidbody body = hit.collider.attachedRigidbody;
+        EchoControllerCollide echoCollide;
+        if (!body)
         {
-            echcolController = hit.collider.gameObject.GetComponent<EchoControllerCollide>() as EchoControllerCollide;
+            echoCollide = hit.collider.gameObject.GetComponent<EchoControllerCollide>();
         }
         else
         {
-            echcolController = hit.collider.attachedRigidbody.GetComponent<EchoControllerCollide>()as EchoControllerCollide;
+            echoCollide = hit.collider.attachedRigidbody.GetComponent<EchoControllerCollide>();
         }
 
         //if it's a scriptedphysicsobject, call it's collide method
-        if (echcolController)
+        if (echoCollide)
         {
-            echcolController.PlayCollisionSound(charControl.velocity.magnitude, hit.point);
+            echoCollide.PlayCollisionSound(charControl.velocity.magnitude, hit.point);
         }
 
         if (AllowRigidBodyInteraction == false)
@@ -754,7 +753,7 @@ public class GameInput : MonoBehaviour {
         }
 
         //Check if the rigidbody is not null
-        if (!test || test.isKinematic)
+        if (!body || body.isKinematic)
         {
             return;
         }
@@ -768,7 +767,7 @@ public class GameInput : MonoBehaviour {
 
         Vector3 pushDir = new Vector3(hit.moveDirection.x, 0, hit.moveDirection.z);
 
-        test.velocity = pushDir * 1f;
+        body.velocity = pushDir * 1f;
     }
 
     public void SetForcedCrouch(bool force)

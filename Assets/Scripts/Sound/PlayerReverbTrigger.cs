@@ -35,7 +35,7 @@ public class PlayerReverbTrigger : MonoBehaviour
 	
 	void OnTriggerEnter(Collider col)
 	{
-		GameInput player = col.gameObject.GetComponent<GameInput>() as GameInput;
+		GameInput player = col.gameObject.GetComponent<GameInput>();
 		if(player && allow)
 		{
 			
