@@ -328,8 +328,8 @@ public class EnemyController : MonoBehaviour
 	{
 		print (transform.position+" PlayerDeathCue");
 		
-		var ggo = GameObject.FindGameObjectWithTag("Player");
-		if (ggo) ggo.SendMessage("PlayerEatenCall");
+		var player = GameObject.FindGameObjectWithTag("Player");
+		if (player) player.SendMessage("PlayerEatenCall");
 	}
 
 	private void AnimStateChangeUpdate(bool curr, ref bool prev, string statetag, string triggertag)

@@ -25,7 +25,7 @@ public class FPSDisplay : MonoBehaviour {
 	public int UpdateDeltaTimeMsecs;
 	public int FixedDeltaTimeMsecs;
 	
-	int UpdatePrevFixedConut;
+	int UpdatePrevFixedCount;
 	int FixedPrevUpdateCount;
 	
 	public float  UpdatePerSecs;
@@ -44,8 +44,8 @@ public class FPSDisplay : MonoBehaviour {
 		stopwatch.Stop();
 		
 		UpdateCount += 1;
-		DeltaFixedPerUpdate = FixedCount - UpdatePrevFixedConut; 
-		UpdatePrevFixedConut = FixedCount;
+		DeltaFixedPerUpdate = FixedCount - UpdatePrevFixedCount; 
+		UpdatePrevFixedCount = FixedCount;
 		UpdateDeltaTimeMsecs = (int)stopwatch.ElapsedMilliseconds;
 		UpdatePerSecs = (1000f / UpdateDeltaTimeMsecs);
 		

@@ -48,9 +48,9 @@ public class AnimatorSound : MonoBehaviour
         }
         ////// 處理fraction切換以減少分析
 
-        float setLastAnimTime = _InGameLastAnimTime; setLastAnimTime -= Mathf.Floor(setLastAnimTime);
-        float setCurrAnimTime = _InGameCurrAnimTime; setCurrAnimTime -= Mathf.Floor(setCurrAnimTime);
-        if (setCurrAnimTime < setLastAnimTime) setLastAnimTime -= 1.0f;// looped round between the frames: a cue at time t is also at t - 1
+        float lastAnimFrac = _InGameLastAnimTime; lastAnimFrac -= Mathf.Floor(lastAnimFrac);
+        float currAnimFrac = _InGameCurrAnimTime; currAnimFrac -= Mathf.Floor(currAnimFrac);
+        if (currAnimFrac < lastAnimFrac) lastAnimFrac -= 1.0f;// looped round between the frames: a cue at time t is also at t - 1
 
        //// The idea is kinda simple: take the time you have in your Animator, and check if the projected position, in the next frame, would land on (or past) the time attached to an event.
 
@@ -65,7 +65,7 @@ public class AnimatorSound : MonoBehaviour
             if (!stateinfo.IsName(name)) continue;// 符合此cues之名稱，則: _InGameCurrFoundAnimName = name;
 
             _InGameCurrFoundAnimName = name;
-            if (setLastAnimTime <= time && time <= setCurrAnimTime || setLastAnimTime <= time - 1.0f && time - 1.0f <= setCurrAnimTime) PlaySound(sound);// 符合此cues之時間，發出聲音 PlaySound(sound);
+            if (lastAnimFrac <= time && time <= currAnimFrac || lastAnimFrac <= time - 1.0f && time - 1.0f <= currAnimFrac) PlaySound(sound);// 符合此cues之時間，發出聲音 PlaySound(sound);
         }
 
         ////// 來處理動畫中的週期性事件，call func
@@ -75,7 +75,7 @@ public class AnimatorSound : MonoBehaviour
             if (!stateinfo.IsName(fc.name)) continue;
 
             _InGameFuncFoundAnimName = fc.name;
-            if (setLastAnimTime <= fc.time && fc.time <= setCurrAnimTime || setLastAnimTime <= fc.time - 1.0f && fc.time - 1.0f <= setCurrAnimTime)
+            if (lastAnimFrac <= fc.time && fc.time <= currAnimFrac || lastAnimFrac <= fc.time - 1.0f && fc.time - 1.0f <= currAnimFrac)
             {
                 print("SendMessage:" + fc.CallFunc);
                 SendMessage(fc.CallFunc, SendMessageOptions.DontRequireReceiver);

@@ -24,11 +24,11 @@ public class AudioRecorderObject : MonoBehaviour {
         AudioRecord = GetComponent<MicAudioClipRecord>();
         if (!AudioRecord) {enabled = false;return;}
 
-        AudioSource[] souarr = GetComponents<AudioSource>();
-        if (souarr.Length != 2) { enabled = false; return; }
+        AudioSource[] sources = GetComponents<AudioSource>();
+        if (sources.Length != 2) { enabled = false; return; }
 
-        RecordSource = souarr[0];
-        BGSoundSource = souarr[1];
+        RecordSource = sources[0];
+        BGSoundSource = sources[1];
 
         isRecord = false;
         audio.loop = false;

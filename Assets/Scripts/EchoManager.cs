@@ -93,9 +93,9 @@ public class EchoManager : MonoBehaviour {
 		FixedPoint range = new FixedPoint(e.DisplayRange);
 		_InGameGPUData.SetPixel (2, j, range.ToColor32());
 		// pos
-		FixedPoint posX = new FixedPoint( (float) e.transform.position.x);
-		FixedPoint posY = new FixedPoint( (float) e.transform.position.y);
-		FixedPoint posZ = new FixedPoint( (float) e.transform.position.z);
+		FixedPoint posX = new FixedPoint( e.transform.position.x);
+		FixedPoint posY = new FixedPoint( e.transform.position.y);
+		FixedPoint posZ = new FixedPoint( e.transform.position.z);
 		_InGameGPUData.SetPixel (3, j, posX.ToColor32());
 		_InGameGPUData.SetPixel (4, j, posY.ToColor32());
 		_InGameGPUData.SetPixel (5, j, posZ.ToColor32());

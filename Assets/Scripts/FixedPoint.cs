@@ -7,7 +7,7 @@ public class FixedPoint {
 	const uint underc = 65536;
 	const uint signc = 1073741824;
 	const int signc_i = 1073741824;
-	const float episilon = 0.00001525878906f;
+	const float epsilon = 0.00001525878906f;
 	
 	public uint data;
 
@@ -58,7 +58,7 @@ public class FixedPoint {
 	public static void UnitTest(){
 		string buf = "[Fixed Point datatype unittest]\n";
 		buf += string.Format("underc:{0}, signc:{1} signc_i:{2}, episilon:{3}\n",
-		                     FixedPoint.underc,FixedPoint.signc,FixedPoint.signc_i,FixedPoint.episilon);
+		                     FixedPoint.underc,FixedPoint.signc,FixedPoint.signc_i,FixedPoint.epsilon);
 		
 		float f = 0.5f;
 		uint i = FixedPoint.FromFloat(f);
@@ -86,9 +86,9 @@ public class FixedPoint {
 		buf += (UnitTest(-0.1f));
 		buf += (UnitTest(0.2f));
 		buf += (UnitTest(-0.2f));
-		buf += (UnitTest(FixedPoint.episilon * 16));
-		buf += (UnitTest(-FixedPoint.episilon * 16));
-		buf += (UnitTest(FixedPoint.episilon *32));
+		buf += (UnitTest(FixedPoint.epsilon * 16));
+		buf += (UnitTest(-FixedPoint.epsilon * 16));
+		buf += (UnitTest(FixedPoint.epsilon *32));
 		buf += (UnitTest(0.0002441409f));
 		buf += (UnitTest(0.01f));
 		buf += (UnitTest(-0.01f));

@@ -34,12 +34,12 @@ public class GUIButton : MonoBehaviour
 		print(("GUI : " + guiTexture + " " + enabled));
 		norm.a = .3f;
 		isTriggered = false;
-		ref_mainMenu = transform.parent.gameObject.transform.parent.GetComponent<MainMenu>();
+		ref_mainMenu = transform.parent.parent.GetComponent<MainMenu>();
 		isHovering = false;
 	}
 	
 	void Update () {
-		if (ref_mainMenu.GetComponent<MainMenu>().GetAudioLogState()){
+		if (ref_mainMenu.GetAudioLogState()){
 		guiTexture.color = norm;
 			if (guiTexture.HitTest(Input.mousePosition)){
 				guiTexture.color = hover;

@@ -16,19 +16,19 @@ public class Waypoints : MonoBehaviour {
     public int FindClosestAsIndex(Vector3 pt)
     {
         float min_dist = (Path[0].transform.position - pt).sqrMagnitude;
-        int min_path = 0;
+        int min_index = 0;
         
         for (int i = 1; i < Path.Length; i++)
         {
             float new_dist = (Path[i].transform.position - pt).sqrMagnitude;
             if (new_dist < min_dist)
             {
-                min_path = i;
+                min_index = i;
                 min_dist = new_dist;
             }
         }
 
-        return min_path;
+        return min_index;
     }
 
     void OnDrawGizmos()
@@ -40,12 +40,12 @@ public class Waypoints : MonoBehaviour {
             return;
 
         Gizmos.color = new Color(0.4f, 0, 0, 0.5f);
-        Vector3 offsets = new Vector3(0.3F, 0.3F, 0.3F);
-        Gizmos.DrawCube(Path[0].transform.position, offsets); 
+        Vector3 size = new Vector3(0.3F, 0.3F, 0.3F);
+        Gizmos.DrawCube(Path[0].transform.position, size); 
         int i = 1;
         for (; i < Path.Length; i++)
         {
-            Gizmos.DrawCube(Path[i].transform.position, offsets);
+            Gizmos.DrawCube(Path[i].transform.position, size);
             Gizmos.DrawLine(Path[i-1].transform.position, Path[i].transform.position);
         }
 

@@ -150,10 +150,7 @@ public class EchoEmitter : MonoBehaviour
         var inside = from x in planes
                      select x.GetSide(transform.position);
 
-        bool result = !inside.Contains(false);
-
-
-        return result;
+        return !inside.Contains(false);
     }
 
     void OnDrawGizmos()
@@ -191,9 +188,9 @@ public class EchoEmitter : MonoBehaviour
 
     public override string ToString()
     {
-        var name = "Nil";
+        var ownerName = "Nil";
         if (this.OwnerID)
-            name = OwnerID.name;
-        return String.Format("{0}:[r:{1:0.0#},i:{2:0.##},c:{3}]<-{4} {5}", this.name, this.Range, this.Intensity, EchoLogic.ColorToHexString(this.EchoColor), name, this.transform.position);
+            ownerName = OwnerID.name;
+        return String.Format("{0}:[r:{1:0.0#},i:{2:0.##},c:{3}]<-{4} {5}", this.name, this.Range, this.Intensity, EchoLogic.ColorToHexString(this.EchoColor), ownerName, this.transform.position);
     }
 }

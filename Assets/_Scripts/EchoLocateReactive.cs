@@ -38,14 +38,14 @@ public class EchoLocateReactive : MonoBehaviour
     {
     }
 
-    private bool _PrevEnable;
+    private bool _PrevOnline;
 
     private bool BeginEndPulseSustain = false;
 
     void Start(){
         mIntensity = 0f;
         EchoMgmt.Reactors.Add(this);
-        _PrevEnable = !Online;
+        _PrevOnline = !Online;
         UpdateOnlineChange();
     }
     
@@ -63,13 +63,12 @@ public class EchoLocateReactive : MonoBehaviour
     {
         
 
-        float delta = Time.deltaTime;
-        UpdateEchoLocate(delta);
+        UpdateEchoLocate(Time.deltaTime);
     }
 
     void UpdateOnlineChange()
     {
-        if (Online != _PrevEnable)
+        if (Online != _PrevOnline)
         {
             if (Online)
             {
@@ -80,7 +79,7 @@ public class EchoLocateReactive : MonoBehaviour
                 EchoMgmt.ActiveReactors.Remove(this);
             }
         }
-        _PrevEnable = this.Online;
+        _PrevOnline = this.Online;
     }
 
     /// <summary>
@@ -99,8 +98,7 @@ public class EchoLocateReactive : MonoBehaviour
 
     private void UpdateEchoLocate(float delta)
     {
-        float m = mPulseDuration > MaxIntensity ? MaxIntensity : mPulseDuration;
-        mIntensity = m;
+        mIntensity = mPulseDuration > MaxIntensity ? MaxIntensity : mPulseDuration;
         if (mPulseDuration > 0)
         {
             if (mPulseDuration > EndPulseSustainIntensity)

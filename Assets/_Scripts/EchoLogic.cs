@@ -26,14 +26,12 @@ public class EchoLogic
     {
         EchoAreaActivateProfile.Start();
 
-        float maxDiff = range;
-
         foreach (var reactor in EchoMgmt.ActiveReactors)
         {
             Vector3 diff = reactor.transform.position - src.transform.position;
             float dist = diff.magnitude;
             // echodrop activate check
-            if (dist <= maxDiff && maxDiff != 0)
+            if (dist <= range && range != 0)
             {
                 reactor.CallForPulse(dist, color);
             }
@@ -107,9 +105,9 @@ public class EchoLogic
                 }
 
                 //// if simillar
-                float simillarDistMax = 1.0f;
-                float simillarIntMax = 0.01f;
-                if (dist < simillarDistMax & Mathf.Abs(iA - iB) < simillarIntMax)
+                float similarDistMax = 1.0f;
+                float similarIntMax = 0.01f;
+                if (dist < similarDistMax & Mathf.Abs(iA - iB) < similarIntMax)
                 {
                     // if A has a greater range destroy B
                     GameObject.Destroy(rA > rB ? igB.gameObject : igA.gameObject);
@@ -130,12 +128,12 @@ public class EchoLogic
     /// <param name="aabbsize">Aabbsize.</param>
     public static bool SphereAABBCollision(Vector3 spherepos, float sphereradius, Vector3 aabbpos, Vector3 aabbhalfsize)
     {
-        Vector3 start = spherepos - aabbpos;
-        if (Mathf.Abs(start.x) >= (sphereradius + aabbhalfsize.x))
+        Vector3 offset = spherepos - aabbpos;
+        if (Mathf.Abs(offset.x) >= (sphereradius + aabbhalfsize.x))
             return false;
-        if (Mathf.Abs(start.y) >= (sphereradius + aabbhalfsize.y))
+        if (Mathf.Abs(offset.y) >= (sphereradius + aabbhalfsize.y))
             return false;
-        if (Mathf.Abs(start.z) >= (sphereradius + aabbhalfsize.z))
+        if (Mathf.Abs(offset.z) >= (sphereradius + aabbhalfsize.z))
             return false;
         return true;
     }

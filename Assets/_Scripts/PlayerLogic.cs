@@ -221,24 +221,24 @@ public class PlayerLogic : MonoBehaviour
 				{
 					enemyMeshLinger.enabled = false;
 
-					SkinnedMeshRenderer renderer = enemy.GetComponent<SkinnedMeshRenderer>();
-					renderer = !renderer ? enemy.GetComponentInChildren<SkinnedMeshRenderer>() : renderer;
+					SkinnedMeshRenderer enemyRenderer = enemy.GetComponent<SkinnedMeshRenderer>();
+					enemyRenderer = !enemyRenderer ? enemy.GetComponentInChildren<SkinnedMeshRenderer>() : enemyRenderer;
 						
-					if(renderer)
+					if(enemyRenderer)
 					{
-						renderer.enabled = true; //In case we disable enemy model renderer for optimisation
+						enemyRenderer.enabled = true; //In case we disable enemy model renderer for optimisation
 						Debug.Log("Enabled render");
 					}
 
 					enemyMeshLinger.KillAllLingers();
 				}
-				Transform GameInstancesCameraDummy = enemy.transform.Find("Bip001/Bip001 Pelvis/Bip001 Spine/Bip001 Spine1/Bip001 Neck/Bip001 R Clavicle/Bip001 R UpperArm/Bip001 R Forearm/Bip001 R Hand/Bip001 CameraDummy/Camera003/Camera");
+				Transform enemyCameraTransform = enemy.transform.Find("Bip001/Bip001 Pelvis/Bip001 Spine/Bip001 Spine1/Bip001 Neck/Bip001 R Clavicle/Bip001 R UpperArm/Bip001 R Forearm/Bip001 R Hand/Bip001 CameraDummy/Camera003/Camera");
 
-				GameObject GameInstances = GameInstancesCameraDummy.gameObject;
+				GameObject enemyCamera = enemyCameraTransform.gameObject;
 
 				EnemyController enemycontroller = enemy.GetComponent<EnemyController>();
 				Camera.main.enabled = false;
-				GameInstances.camera.enabled = true;
+				enemyCamera.camera.enabled = true;
 
 				enemycontroller.MotionEatPlayerTrigger();
 			}

@@ -71,7 +71,7 @@ public class PlayerReverbLogic : MonoBehaviour
 	}
 	
 	
-	public void AddReverbLayer(string key, AudioReverbPreset preset, float startMin, float startMax, bool initialGrowth, float targetMin, float targetMax, float timeTotarget	)
+	public void AddReverbLayer(string key, AudioReverbPreset preset, float startMin, float startMax, bool initialGrowth, float targetMin, float targetMax, float timeToTarget	)
 	{
 		bool found = false;
 		for(int i =0; i < ReverbPool.Count; i ++)
@@ -91,14 +91,14 @@ public class PlayerReverbLogic : MonoBehaviour
 		ReverbLayer newReverbLayer = new ReverbLayer();
 		newReverbLayer.key = key;
 		newReverbLayer.preset = preset;
-		initialGrowth = (timeTotarget > 0.0f) ? initialGrowth : false;
+		initialGrowth = (timeToTarget > 0.0f) ? initialGrowth : false;
 		newReverbLayer.incToTarget = initialGrowth;
 		if(initialGrowth)
 		{
 			newReverbLayer.maxDistTarget = targetMax;
 			newReverbLayer.minDistTarget = targetMin;
-			newReverbLayer.maxDistVel = (targetMax - startMax) / timeTotarget;
-			newReverbLayer.minDistVel = (targetMin - startMin) / timeTotarget;
+			newReverbLayer.maxDistVel = (targetMax - startMax) / timeToTarget;
+			newReverbLayer.minDistVel = (targetMin - startMin) / timeToTarget;
 		}
 		else
 		{
@@ -119,7 +119,7 @@ public class PlayerReverbLogic : MonoBehaviour
 		ReverbPool.Add(newReverbLayer);
 	}
 	
-	public void ModifyReverbLayer(string key, AudioReverbPreset preset, float targetMin, float targetMax,  float timeTotarget	)
+	public void ModifyReverbLayer(string key, AudioReverbPreset preset, float targetMin, float targetMax,  float timeToTarget	)
 	{
 		int id = -1;
 		for(int i =0; i < ReverbPool.Count; i ++)
@@ -144,7 +144,7 @@ public class PlayerReverbLogic : MonoBehaviour
 			zone.enabled = true;
 		}
 		
-		if(timeTotarget <= 0.0f)
+		if(timeToTarget <= 0.0f)
 		{
 			zone.minDistance = targetMin;
 			zone.maxDistance = targetMax;
@@ -154,13 +154,13 @@ public class PlayerReverbLogic : MonoBehaviour
 		{
 			modifyLayer.maxDistTarget = targetMax;
 			modifyLayer.minDistTarget = targetMin;
-			modifyLayer.maxDistVel = (targetMax - zone.maxDistance) / timeTotarget;
-			modifyLayer.minDistVel = (targetMin - zone.minDistance) / timeTotarget;
+			modifyLayer.maxDistVel = (targetMax - zone.maxDistance) / timeToTarget;
+			modifyLayer.minDistVel = (targetMin - zone.minDistance) / timeToTarget;
 			modifyLayer.incToTarget = true;
 		}
 	}
 	
-	public void RemoveReverbLayer(string key, bool fade, float timetofade )
+	public void RemoveReverbLayer(string key, bool fade, float timeToFade )
 	{
 		int id = -1;
 		for(int i =0; i < ReverbPool.Count; i ++)
@@ -183,8 +183,8 @@ public class PlayerReverbLogic : MonoBehaviour
 			removeLayer.toRemove = true;
 			removeLayer.maxDistTarget = 0.0f;
 			removeLayer.minDistTarget = 0.0f;
-			removeLayer.maxDistVel = -zone.maxDistance / timetofade;
-			removeLayer.minDistVel = -zone.minDistance / timetofade;
+			removeLayer.maxDistVel = -zone.maxDistance / timeToFade;
+			removeLayer.minDistVel = -zone.minDistance / timeToFade;
 			removeLayer.incToTarget = true;
 		}
 		else

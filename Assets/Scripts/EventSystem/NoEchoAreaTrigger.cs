@@ -13,10 +13,10 @@ public class NoEchoAreaTrigger : MonoBehaviour {
 	}
 	
     void OnObjectTriggered(){
-        StartSoundEcho();
+        RemoveArea();
     }
 
-    private void StartSoundEcho() {
+    private void RemoveArea() {
         Destroy(this.gameObject);
     }
 	

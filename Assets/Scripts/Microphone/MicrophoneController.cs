@@ -119,7 +119,7 @@ public class MicrophoneController : MonoBehaviour
 		
 		mPhone.GetData(samples, micPosition);
 
-		mSampleValue = (float)System.Convert.ChangeType(samples.GetValue(0), samples.GetValue(0).GetType());
+		mSampleValue = samples[0];
 		
 		if(mSampleValue < mMinPeak)
 		{
@@ -151,8 +151,7 @@ public class MicrophoneController : MonoBehaviour
 			data = SoundFilters.Sound_LowPassFilter(data, FilterCutoffFreq, 48000);
 		}
 
-		float decibelLevel = SoundAnalyser.AnalyseDecibelLevel(data, RMS_MIN_VALUE);
-		dbValue = decibelLevel;
+		dbValue = SoundAnalyser.AnalyseDecibelLevel(data, RMS_MIN_VALUE);
 
 		float[] spectrum = new float[data.Length];
 		mSource.GetSpectrumData(spectrum, 0, SpectrumWindow);
@@ -186,8 +185,7 @@ public class MicrophoneController : MonoBehaviour
 				samples = SoundFilters.Sound_LowPassFilter(samples, FilterCutoffFreq, 48000);
 			}
 
-			float decibelLevel = SoundAnalyser.AnalyseDecibelLevel(samples, RMS_MIN_VALUE);
-			dbValue = decibelLevel;
+			dbValue = SoundAnalyser.AnalyseDecibelLevel(samples, RMS_MIN_VALUE);
 
 			mSource.clip = AudioClip.Create("spectrumSrc", numberSamples, 1, 48000, false, false);
 			mSource.mute = true;

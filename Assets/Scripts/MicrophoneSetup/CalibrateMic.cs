@@ -155,7 +155,7 @@ public class CalibrateMic : MonoBehaviour
 			{
 				averageMicWhisper += (float)WhisperSampleArray[i];
 			}
-			whisperCalib = averageMicWhisper/(float)WhisperSampleArray.Count;
+			whisperCalib = averageMicWhisper/WhisperSampleArray.Count;
 			CurrentCalibRead = whisperCalib;
 			break;
 
@@ -178,7 +178,7 @@ public class CalibrateMic : MonoBehaviour
 			{
 				averageMicTalk += (float)TalkSampleArray[i];
 			}
-			talkCalib = averageMicTalk/(float)TalkSampleArray.Count;
+			talkCalib = averageMicTalk/TalkSampleArray.Count;
 
 			ReadingsPickedUp++;
 			CurrentCalibRead = talkCalib;
@@ -203,7 +203,7 @@ public class CalibrateMic : MonoBehaviour
 			{
 				averageMicScream += (float)ScreamSampleArray[i];
 			}
-			screamCalib = averageMicScream/(float)ScreamSampleArray.Count;
+			screamCalib = averageMicScream/ScreamSampleArray.Count;
 	
 			ReadingsPickedUp++;
 			CurrentCalibRead = screamCalib;
@@ -266,12 +266,12 @@ public class CalibrateMic : MonoBehaviour
 	void Calibrate()
 	{
 
-		float lightUnit = screamCalib - silenceProfile;
-		if (lightUnit <= 0f)
+		float levelRange = screamCalib - silenceProfile;
+		if (levelRange <= 0f)
 		{
 			return; // no range between silence and scream: nothing to save
 		}
-		SampleMultiplier = 1f / lightUnit;
+		SampleMultiplier = 1f / levelRange;
 
 		SaveToProfile();
 

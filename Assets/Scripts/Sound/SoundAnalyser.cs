@@ -27,9 +27,7 @@ public class SoundAnalyser
         }
         float currentRMS = Mathf.Sqrt(rms / channel_samples);
 
-        float currentDB = currentRMS;
-         
-        return currentDB;
+        return currentRMS;
     }
 
     public static float AnalysePitchValue(float[] spectrum, float SpectrumThreshold)

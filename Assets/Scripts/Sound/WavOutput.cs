@@ -21,10 +21,9 @@ public static class WavOutput{
 		}
 		
 		Debug.Log("[WavOutpout]Save to filepath : " + file);
-		var filepath = file;
 		
 		// Create the file stream
-		var stream = new FileStream(filepath, FileMode.Create);
+		var stream = new FileStream(file, FileMode.Create);
 
 		// Write the header
 		WriteWavHeader(stream, clip);
@@ -49,8 +48,7 @@ public static class WavOutput{
 	        short shortSample = (short)(samples[i] * maxConversion);
 			
 			// Write the bytes
-			var bytes = new byte[2];
-			bytes = System.BitConverter.GetBytes(shortSample);
+			var bytes = System.BitConverter.GetBytes(shortSample);
 			
 			file.Write(bytes, 0, 2);
 	    }

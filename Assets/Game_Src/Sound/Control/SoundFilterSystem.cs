@@ -49,8 +49,7 @@ public class SoundFilterSystem: MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		if( ToAutoRun ) {
-			AudioSource[] msources = new AudioSource[2];
-			msources = GetComponents<AudioSource>();
+			AudioSource[] msources = GetComponents<AudioSource>();
 			if( msources[1].isPlaying ) {
 				return; //the next filtered part once the last has played
 			}
@@ -150,7 +149,7 @@ public class SoundFilters {
 	// + : chipmunk-like
 	// - : dragon voice-like;
 	public static float[] Sound_KeyChange( float[] samples_in, int keyChange, float rate ) {
-		var speedToChange = Mathf.Pow( 2, (float)keyChange / 12f ) ;
+		var speedToChange = Mathf.Pow( 2, keyChange / 12f ) ;
 		
 		
 		var newSize = (int)( samples_in.Length * ( 1f / speedToChange) );
